@@ -1,0 +1,13 @@
+using Game.Infrastructure.Injection.ServiceLocator;
+using Mirror;
+
+namespace Game.Infrastructure.Core.Services.GamePlayers
+{
+    public interface IGamePlayersService : IService
+    {
+        /// <summary>
+        /// Exposes the live synced list, so its change callbacks can be subscribed to directly.
+        /// </summary>
+        SyncList<string> Players { get; }
+    }
+}
