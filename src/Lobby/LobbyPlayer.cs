@@ -4,7 +4,6 @@ using Game.Infrastructure.Networks;
 using Mirror;
 using Steamworks;
 using UnityEngine;
-using ServiceLocator = Game.Infrastructure.Injection.ServiceLocator;
 
 namespace Game.Infrastructure.Core.Lobby
 {

@@ -2,13 +2,11 @@ using System;
 using Cysharp.Threading.Tasks;
 using Game.Infrastructure.Core.Player.Camera;
 using Game.Infrastructure.Core.Player.Charge;
-using Game.Infrastructure.Core.Player.Gravity;
 using Game.Infrastructure.Core.Player.Movement;
 using Game.Infrastructure.Core.Player.Triggers.Gravity;
 using Game.Infrastructure.Core.Services.GamePlayers;
 using Game.Infrastructure.Injection;
 using Game.Infrastructure.Steamworks;
-using Game.Scripts.Game.UI;
 using Mirror;
 using UnityEngine;
 

@@ -7,7 +7,6 @@ using Game.Infrastructure.Core.Quota;
 using Game.Infrastructure.Core.Services.GamePlayers;
 using Game.Infrastructure.Core.Services.Money;
 using Game.Infrastructure.Core.Views;
-using Game.Infrastructure.DataManagement.Jsons;
 using Game.Infrastructure.Injection;
 using Game.Infrastructure.Networks;
 using Game.Infrastructure.Utils;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Game.Infrastructure.DataManagement.Jsons;
 
 namespace Game.Infrastructure.Core.Ship
 {

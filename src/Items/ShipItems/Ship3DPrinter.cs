@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using Cysharp.Threading.Tasks;
-using Game.Infrastructure.Core.Extensions;
 using Game.Infrastructure.Core.Interactions.World;
 using Game.Infrastructure.Utils;
 using Mirror;

@@ -2,7 +2,6 @@ using Game.Infrastructure.Core.Player.Interactions;
 using Game.Infrastructure.Core.Player.Movement;
 using Game.Infrastructure.Core.Player.Movement.States;
 using Mirror;
-using Unity.VisualScripting;
 using UnityEngine;
 
 namespace Game.Infrastructure.Core.Player.Animations

@@ -2,7 +2,6 @@ using Game.Infrastructure.Core.Interactions.World;
 using Game.Infrastructure.Core.Services.Unlock;
 using Game.Infrastructure.Injection;
 using UnityEngine;
-using ServiceLocator = Game.Infrastructure.Injection.ServiceLocator;
 
 namespace Game.Infrastructure.Core.Shop.Configs
 {

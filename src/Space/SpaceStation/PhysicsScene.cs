@@ -1,6 +1,5 @@
 using Game.Infrastructure.Networks;
 using Mirror;
-using Unity.VisualScripting;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

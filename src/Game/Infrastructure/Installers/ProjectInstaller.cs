@@ -22,7 +22,9 @@ namespace Game.Infrastructure.Installers
             Container.Register<ISkinCustomizationService>(new SkinCustomizationService());
             Container.Register<ILobby>(new SteamLobby());
             Container.Register<IInputSystem>(new InputSystem());
-            Container.Register<ISettingsService>(new SettingsService());
+            var settingsService = new SettingsService();
+            settingsService.Load();
+            Container.Register<ISettingsService>(settingsService);
             Container.Register<IAudioService>(_audioService);
         }
     }

@@ -1,0 +1,6 @@
+namespace Game.Infrastructure.Injection.ServiceLocator
+{
+    public interface IService
+    {
+    }
+}

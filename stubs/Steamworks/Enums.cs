@@ -1,0 +1,13 @@
+// Stand-in for the Steamworks enums the game uses (ELobbyType, EResult).
+namespace Steamworks
+{
+    public enum ELobbyType
+    {
+        k_ELobbyTypeFriendsOnly = 1,
+    }
+
+    public enum EResult
+    {
+        k_EResultOK = 1,
+    }
+}

@@ -1,0 +1,176 @@
+// Stand-in for Steamworks' SteamMatchmaking: lobbies kept in memory.
+using System.Collections.Generic;
+
+namespace Steamworks
+{
+    /// <summary>
+    /// Lobbies live in memory; results arrive as callbacks on the next frame. Not Steam's own API,
+    /// for the example and tests: <see cref="CreateFriendLobby"/> (a friend's lobby, as the game
+    /// would have made it on the friend's machine) and <see cref="GetLobbyType"/>.
+    /// </summary>
+    public static class SteamMatchmaking
+    {
+        private const ulong LobbyIdBase = 0x0186000000000000;
+        private const uint EnterSuccess = 1;
+        private const uint EnterDoesntExist = 2;
+        private const uint EnterFull = 4;
+        private const string HostAddressKey = "HostAddress";
+
+        private static readonly Dictionary<CSteamID, Lobby> _lobbies = new();
+        private static uint _lastAccountId;
+
+        /// <summary>
+        /// Makes a lobby owned by the local user, who is its only member, then posts
+        /// LobbyCreated_t (k_EResultOK) and LobbyEnter_t.
+        /// </summary>
+        public static void CreateLobby(ELobbyType eLobbyType, int cMaxMembers)
+        {
+            var lobby = NewLobby(SteamUser.GetSteamID(), eLobbyType, cMaxMembers);
+            SteamAPI.Post(new LobbyCreated_t { m_eResult = EResult.k_EResultOK, m_ulSteamIDLobby = lobby.Id.m_SteamID });
+            SteamAPI.Post(new LobbyEnter_t { m_ulSteamIDLobby = lobby.Id.m_SteamID, m_EChatRoomEnterResponse = EnterSuccess });
+        }
+
+        /// <summary>Adds the local user to the lobby (unless missing or full) and posts LobbyEnter_t.</summary>
+        public static void JoinLobby(CSteamID steamIDLobby)
+        {
+            var localUser = SteamUser.GetSteamID();
+            uint response;
+            if (!_lobbies.TryGetValue(steamIDLobby, out var lobby))
+            {
+                response = EnterDoesntExist;
+            }
+            else if (lobby.Members.Contains(localUser))
+            {
+                response = EnterSuccess;
+            }
+            else if (lobby.Members.Count >= lobby.MaxMembers)
+            {
+                response = EnterFull;
+            }
+            else
+            {
+                lobby.Members.Add(localUser);
+                response = EnterSuccess;
+            }
+
+            SteamAPI.Post(new LobbyEnter_t { m_ulSteamIDLobby = steamIDLobby.m_SteamID, m_EChatRoomEnterResponse = response });
+        }
+
+        /// <summary>
+        /// Removes the local user. A lobby left empty is gone; a lobby its owner left passes to the
+        /// next member.
+        /// </summary>
+        public static void LeaveLobby(CSteamID steamIDLobby)
+        {
+            if (!_lobbies.TryGetValue(steamIDLobby, out var lobby))
+            {
+                return;
+            }
+
+            var localUser = SteamUser.GetSteamID();
+            lobby.Members.Remove(localUser);
+            if (lobby.Members.Count == 0)
+            {
+                _lobbies.Remove(steamIDLobby);
+            }
+            else if (lobby.Owner == localUser)
+            {
+                lobby.Owner = lobby.Members[0];
+            }
+        }
+
+        /// <summary>Only the lobby's owner may set its data; returns whether it was set.</summary>
+        public static bool SetLobbyData(CSteamID steamIDLobby, string pchKey, string pchValue)
+        {
+            if (!_lobbies.TryGetValue(steamIDLobby, out var lobby) || lobby.Owner != SteamUser.GetSteamID())
+            {
+                return false;
+            }
+
+            lobby.Data[pchKey] = pchValue;
+            return true;
+        }
+
+        /// <summary>The value under the key, or "" when the lobby or the key is unknown.</summary>
+        public static string GetLobbyData(CSteamID steamIDLobby, string pchKey)
+        {
+            if (_lobbies.TryGetValue(steamIDLobby, out var lobby) && lobby.Data.TryGetValue(pchKey, out var value))
+            {
+                return value;
+            }
+
+            return "";
+        }
+
+        public static int GetNumLobbyMembers(CSteamID steamIDLobby)
+        {
+            return _lobbies.TryGetValue(steamIDLobby, out var lobby) ? lobby.Members.Count : 0;
+        }
+
+        /// <summary>The member at the index (in order of joining), or id 0 when out of range.</summary>
+        public static CSteamID GetLobbyMemberByIndex(CSteamID steamIDLobby, int iMember)
+        {
+            if (_lobbies.TryGetValue(steamIDLobby, out var lobby) && iMember >= 0 && iMember < lobby.Members.Count)
+            {
+                return lobby.Members[iMember];
+            }
+
+            return new CSteamID(0);
+        }
+
+        /// <summary>The lobby's owner, or id 0 when the lobby is unknown.</summary>
+        public static CSteamID GetLobbyOwner(CSteamID steamIDLobby)
+        {
+            return _lobbies.TryGetValue(steamIDLobby, out var lobby) ? lobby.Owner : new CSteamID(0);
+        }
+
+        /// <summary>The lobby's maximum member count, or 0 when the lobby is unknown.</summary>
+        public static int GetLobbyMemberLimit(CSteamID steamIDLobby)
+        {
+            return _lobbies.TryGetValue(steamIDLobby, out var lobby) ? lobby.MaxMembers : 0;
+        }
+
+        /// <summary>Not Steam's API. The type the lobby was created with (unknown lobby: default).</summary>
+        public static ELobbyType GetLobbyType(CSteamID steamIDLobby)
+        {
+            return _lobbies.TryGetValue(steamIDLobby, out var lobby) ? lobby.Type : default;
+        }
+
+        /// <summary>
+        /// Not Steam's API. Makes a friends-only lobby owned by the friend, who is its only member,
+        /// with HostAddress set to the friend's SteamID as the game's SteamLobby sets it. Posts no
+        /// callback (it happened on the friend's machine).
+        /// </summary>
+        public static CSteamID CreateFriendLobby(CSteamID owner, int maxMembers = 4)
+        {
+            var lobby = NewLobby(owner, ELobbyType.k_ELobbyTypeFriendsOnly, maxMembers);
+            lobby.Data[HostAddressKey] = owner.ToString();
+            return lobby.Id;
+        }
+
+        private static Lobby NewLobby(CSteamID owner, ELobbyType type, int maxMembers)
+        {
+            _lastAccountId++;
+            var lobby = new Lobby
+            {
+                Id = new CSteamID(LobbyIdBase | _lastAccountId),
+                Owner = owner,
+                Type = type,
+                MaxMembers = maxMembers,
+            };
+            lobby.Members.Add(owner);
+            _lobbies.Add(lobby.Id, lobby);
+            return lobby;
+        }
+
+        private sealed class Lobby
+        {
+            public CSteamID Id;
+            public CSteamID Owner;
+            public ELobbyType Type;
+            public int MaxMembers;
+            public readonly List<CSteamID> Members = new();
+            public readonly Dictionary<string, string> Data = new();
+        }
+    }
+}

@@ -1,0 +1,151 @@
+// Stand-in for Unity's AudioSource: records and prints what it plays, in game time.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using UnityEngine.Audio;
+
+namespace UnityEngine
+{
+    public sealed class AudioSource : Behaviour
+    {
+        [SerializeField] private AudioClip _clip;
+        [SerializeField] private bool _loop;
+        [SerializeField] private float _volume = 1f;
+        [SerializeField] private float _spatialBlend;
+        [SerializeField] private AudioMixerGroup _outputAudioMixerGroup;
+        [SerializeField] private bool _playOnAwake = true;
+
+        private readonly List<AudioClip> _playedClips = new List<AudioClip>();
+        private bool _playing;
+        private float _playStartTime;
+
+        public AudioClip clip
+        {
+            get => _clip;
+            set => _clip = value;
+        }
+
+        public bool loop
+        {
+            get => _loop;
+            set => _loop = value;
+        }
+
+        public float volume
+        {
+            get => _volume;
+            set => _volume = Mathf.Clamp01(value);
+        }
+
+        public float spatialBlend
+        {
+            get => _spatialBlend;
+            set => _spatialBlend = Mathf.Clamp01(value);
+        }
+
+        public AudioMixerGroup outputAudioMixerGroup
+        {
+            get => _outputAudioMixerGroup;
+            set => _outputAudioMixerGroup = value;
+        }
+
+        public bool playOnAwake
+        {
+            get => _playOnAwake;
+            set => _playOnAwake = value;
+        }
+
+        /// <summary>True from Play until Stop, disabling, or the clip's end in game time (never ends when looping).</summary>
+        public bool isPlaying =>
+            _playing && _clip != null && (_loop || Time.time < _playStartTime + _clip.length);
+
+        /// <summary>Not Unity's: every clip this source has played (Play and PlayOneShot), in order.</summary>
+        public IReadOnlyList<AudioClip> PlayedClips => _playedClips;
+
+        public void Play()
+        {
+            if (_clip == null || !CanPlay(_clip))
+            {
+                return;
+            }
+
+            _playing = true;
+            _playStartTime = Time.time;
+            Record(_clip, _volume, _loop ? " (loop)" : "");
+        }
+
+        public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
+
+        public void PlayOneShot(AudioClip clip, float volumeScale)
+        {
+            if (clip == null || !CanPlay(clip))
+            {
+                return;
+            }
+
+            Record(clip, _volume * volumeScale, " (one shot)");
+        }
+
+        public void Stop()
+        {
+            if (isPlaying)
+            {
+                Console.WriteLine($"[Audio] {gameObject.name} stops {_clip.name}");
+            }
+
+            _playing = false;
+        }
+
+        /// <summary>
+        /// The last samples.Length samples of the played clip up to now, scaled by volume; one-shots
+        /// are not mixed in, and a clip without data (see AudioClip.SetData) is silence.
+        /// </summary>
+        public void GetOutputData(float[] samples, int channel)
+        {
+            Array.Clear(samples);
+
+            if (!isPlaying)
+            {
+                return;
+            }
+
+            int framesPlayed = (int)((Time.time - _playStartTime) * _clip.Frequency);
+
+            for (int i = 0; i < samples.Length; i++)
+            {
+                samples[i] = _clip.SampleAt(framesPlayed - samples.Length + i, channel) * _volume;
+            }
+        }
+
+        private bool CanPlay(AudioClip clip)
+        {
+            if (isActiveAndEnabled)
+            {
+                return true;
+            }
+
+            Console.WriteLine($"[Audio] {gameObject.name} is disabled and does not play {clip.name}");
+            return false;
+        }
+
+        private void Record(AudioClip clip, float volume, string kind)
+        {
+            _playedClips.Add(clip);
+            string level = volume == 1f ? "" : " at volume " + volume.ToString("0.##", CultureInfo.InvariantCulture);
+            Console.WriteLine($"[Audio] {gameObject.name} plays {clip.name}{kind}{level}");
+        }
+
+        private void OnEnable()
+        {
+            if (_playOnAwake && _clip != null)
+            {
+                Play();
+            }
+        }
+
+        private void OnDisable()
+        {
+            Stop();
+        }
+    }
+}

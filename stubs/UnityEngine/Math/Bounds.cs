@@ -1,0 +1,119 @@
+// Stand-in for Unity's Bounds.
+using System;
+
+namespace UnityEngine
+{
+    // Axis-aligned box held as a center and half-size extents.
+    [Serializable]
+    public struct Bounds : IEquatable<Bounds>
+    {
+        [SerializeField] private Vector3 _center;
+        [SerializeField] private Vector3 _extents;
+
+        public Bounds(Vector3 center, Vector3 size)
+        {
+            _center = center;
+            _extents = size * 0.5f;
+        }
+
+        public Vector3 center
+        {
+            get => _center;
+            set => _center = value;
+        }
+
+        public Vector3 size
+        {
+            get => _extents * 2f;
+            set => _extents = value * 0.5f;
+        }
+
+        public Vector3 extents
+        {
+            get => _extents;
+            set => _extents = value;
+        }
+
+        public Vector3 min
+        {
+            get => _center - _extents;
+            set => SetMinMax(value, max);
+        }
+
+        public Vector3 max
+        {
+            get => _center + _extents;
+            set => SetMinMax(min, value);
+        }
+
+        public void SetMinMax(Vector3 min, Vector3 max)
+        {
+            _extents = (max - min) * 0.5f;
+            _center = min + _extents;
+        }
+
+        public void Encapsulate(Vector3 point)
+        {
+            SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
+        }
+
+        public void Encapsulate(Bounds bounds)
+        {
+            Encapsulate(bounds.center - bounds.extents);
+            Encapsulate(bounds.center + bounds.extents);
+        }
+
+        public void Expand(float amount)
+        {
+            amount *= 0.5f;
+            _extents += new Vector3(amount, amount, amount);
+        }
+
+        public void Expand(Vector3 amount)
+        {
+            _extents += amount * 0.5f;
+        }
+
+        public bool Contains(Vector3 point)
+        {
+            var lo = min;
+            var hi = max;
+            return point.x >= lo.x && point.x <= hi.x
+                && point.y >= lo.y && point.y <= hi.y
+                && point.z >= lo.z && point.z <= hi.z;
+        }
+
+        public bool Intersects(Bounds bounds)
+        {
+            var aMin = min;
+            var aMax = max;
+            var bMin = bounds.min;
+            var bMax = bounds.max;
+            return aMin.x <= bMax.x && aMax.x >= bMin.x
+                && aMin.y <= bMax.y && aMax.y >= bMin.y
+                && aMin.z <= bMax.z && aMax.z >= bMin.z;
+        }
+
+        // The point inside the box nearest to the given one (the point itself when inside).
+        public Vector3 ClosestPoint(Vector3 point)
+        {
+            var lo = min;
+            var hi = max;
+            return new Vector3(
+                Mathf.Clamp(point.x, lo.x, hi.x),
+                Mathf.Clamp(point.y, lo.y, hi.y),
+                Mathf.Clamp(point.z, lo.z, hi.z));
+        }
+
+        public float SqrDistance(Vector3 point) => (ClosestPoint(point) - point).sqrMagnitude;
+
+        public static bool operator ==(Bounds lhs, Bounds rhs) => lhs._center == rhs._center && lhs._extents == rhs._extents;
+        public static bool operator !=(Bounds lhs, Bounds rhs) => !(lhs == rhs);
+
+        public bool Equals(Bounds other) => _center.Equals(other._center) && _extents.Equals(other._extents);
+        public override bool Equals(object other) => other is Bounds b && Equals(b);
+        public override int GetHashCode() => HashCode.Combine(_center, _extents);
+
+        public override string ToString() => $"Center: {_center}, Extents: {_extents}";
+    }
+}
