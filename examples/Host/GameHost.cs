@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using Mirror;
 using Steamworks;
 using TMPro;
 using UnityEngine;
@@ -19,6 +20,8 @@ namespace Host
         {
             Scenes.ProjectContextPrefab.Register();
             SceneManager.RegisterScene("MainMenu", Scenes.MainMenuScene.Build);
+            SceneManager.RegisterScene("Lobby", Scenes.LobbyScene.Build);
+            SceneManager.RegisterScene("Game", Scenes.GameScene.Build);
             SceneManager.LoadScene("MainMenu");
             RunFrames(2);
         }
@@ -52,6 +55,16 @@ namespace Host
                 case "set":
                     SetValue(words[1], words[2]);
                     break;
+                case "join":
+                    NetworkServer.ConnectRemote(Friend(words[1]).ToString());
+                    break;
+                case "drop":
+                    NetworkServer.DisconnectRemote(Friend(words[1]).ToString());
+                    break;
+                case "invite":
+                    CSteamID friend = Friend(words[1]);
+                    SteamFriends.InviteLocalUser(friend, SteamMatchmaking.CreateFriendLobby(friend));
+                    break;
                 case "screen":
                     Screen();
                     break;
@@ -63,6 +76,8 @@ namespace Host
                     break;
             }
         }
+
+        private static CSteamID Friend(string name) => SteamFriends.AddFriend(name);
 
         private static float Number(string text) => float.Parse(text, CultureInfo.InvariantCulture);
 
@@ -108,10 +123,12 @@ namespace Host
                 throw new ArgumentException($"{name} is no slider, toggle or dropdown");
         }
 
-        /// <summary>The renderer's part: every active text, image fill and button.</summary>
+        /// <summary>The renderer's part: every active text, image fill, toggle and button.</summary>
         private static void Screen()
         {
-            Console.WriteLine("== screen");
+            string scenes = string.Join(", ", Enumerable.Range(0, SceneManager.sceneCount).Select(i => SceneManager.GetSceneAt(i).name));
+            string network = NetworkServer.active ? "host" : NetworkClient.active ? "client of " + NetworkManager.singleton.networkAddress : "offline";
+            Console.WriteLine($"== screen: {scenes} ({network})");
 
             foreach (Transform t in UnityEngine.Object.FindObjectsByType<Transform>(FindObjectsSortMode.None))
             {
@@ -120,6 +137,9 @@ namespace Host
 
                 if (t.TryGetComponent(out Image image) && image.isActiveAndEnabled)
                     Console.WriteLine($"image {t.name}: fill {image.fillAmount.ToString("F2", CultureInfo.InvariantCulture)}");
+
+                if (t.TryGetComponent(out Toggle toggle) && toggle.isActiveAndEnabled)
+                    Console.WriteLine($"toggle {t.name}: " + (toggle.isOn ? "on" : "off"));
 
                 if (t.TryGetComponent(out Button button) && button.isActiveAndEnabled)
                     Console.WriteLine($"button {t.name}" + (button.interactable ? "" : " (not interactable)"));

@@ -1,4 +1,5 @@
 // Stand-in for Steamworks' SteamMatchmaking: lobbies kept in memory.
+using System;
 using System.Collections.Generic;
 
 namespace Steamworks
@@ -26,6 +27,7 @@ namespace Steamworks
         public static void CreateLobby(ELobbyType eLobbyType, int cMaxMembers)
         {
             var lobby = NewLobby(SteamUser.GetSteamID(), eLobbyType, cMaxMembers);
+            Console.WriteLine($"[Steam] lobby {lobby.Id} created: {eLobbyType}, {cMaxMembers} members at most");
             SteamAPI.Post(new LobbyCreated_t { m_eResult = EResult.k_EResultOK, m_ulSteamIDLobby = lobby.Id.m_SteamID });
             SteamAPI.Post(new LobbyEnter_t { m_ulSteamIDLobby = lobby.Id.m_SteamID, m_EChatRoomEnterResponse = EnterSuccess });
         }
@@ -53,6 +55,8 @@ namespace Steamworks
                 response = EnterSuccess;
             }
 
+            Console.WriteLine($"[Steam] join lobby {steamIDLobby}: response {response}");
+
             SteamAPI.Post(new LobbyEnter_t { m_ulSteamIDLobby = steamIDLobby.m_SteamID, m_EChatRoomEnterResponse = response });
         }
 
@@ -69,6 +73,7 @@ namespace Steamworks
 
             var localUser = SteamUser.GetSteamID();
             lobby.Members.Remove(localUser);
+            Console.WriteLine($"[Steam] left lobby {steamIDLobby}");
             if (lobby.Members.Count == 0)
             {
                 _lobbies.Remove(steamIDLobby);
@@ -88,6 +93,7 @@ namespace Steamworks
             }
 
             lobby.Data[pchKey] = pchValue;
+            Console.WriteLine($"[Steam] lobby {steamIDLobby} data {pchKey} = {pchValue}");
             return true;
         }
 

@@ -1,7 +1,10 @@
 using System.Collections.Generic;
+using Game.Infrastructure.Core.Lobby;
+using Game.Infrastructure.Core.UI;
 using Game.Infrastructure.Core.UI.MainMenu;
 using Game.Infrastructure.Core.UI.Settings;
 using Game.Infrastructure.Injection;
+using Game.Infrastructure.Networks;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -14,6 +17,13 @@ namespace Host.Scenes
         public static void Build()
         {
             Host.Build.Add<SceneContext>("SceneContext", null, ("_installers", new List<MonoInstaller>()));
+            LobbyPlayer lobbyPlayer = LobbyScene.PlayerPrefab();
+            GameNetworkManager networkManager = Host.Build.Add<GameNetworkManager>("NetworkManager", null,
+                ("_lobbyPlayerPrefab", lobbyPlayer));
+            networkManager.playerPrefab = lobbyPlayer.gameObject;
+            networkManager.onlineScene = "Lobby";
+            networkManager.offlineScene = "MainMenu";
+            networkManager.maxConnections = 4;
             Transform canvas = Host.Build.Add<Canvas>("Canvas", null).transform;
 
             SettingsView settings = SettingsPanel(canvas);
@@ -24,6 +34,9 @@ namespace Host.Scenes
                 ("_settingsButton", Host.Build.Button("SettingsButton", menu, "Settings")),
                 ("_quitGameButton", Host.Build.Button("QuitButton", menu, "Quit")),
                 ("_settingsPanel", settings));
+
+            Transform testMenu = Host.Build.Object("TestMenu", canvas).transform;
+            Host.Build.Add<TestMainMenuView>(testMenu.gameObject, ("_hostButton", Host.Build.Button("TestHostButton", testMenu, "Host (test)")));
         }
 
         /// <summary>The settings panel with its three tabs; the pause menu has the same one.</summary>

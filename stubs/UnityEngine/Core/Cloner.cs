@@ -5,6 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -100,6 +101,12 @@ namespace UnityEngine
             return transform;
         }
 
+        /// <summary>Unity's serializer builds objects without a parameterless constructor too.</summary>
+        internal static object New(Type type) =>
+            type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes) != null
+                ? Activator.CreateInstance(type, true)
+                : RuntimeHelpers.GetUninitializedObject(type);
+
         internal static void CopyFields(object source, object target, Dictionary<Object, Object> map)
         {
             (source as ISerializationCallbackReceiver)?.OnBeforeSerialize();
@@ -191,7 +198,7 @@ namespace UnityEngine
 
             if (type.IsValueType || type.IsSerializable)
             {
-                object copy = type.IsValueType ? value : Activator.CreateInstance(type, true);
+                object copy = type.IsValueType ? value : New(type);
                 CopyFields(value, copy, map);
                 return copy;
             }

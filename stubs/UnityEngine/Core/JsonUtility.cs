@@ -27,7 +27,7 @@ namespace UnityEngine
 
         public static object FromJson(string json, Type type)
         {
-            object result = Activator.CreateInstance(type, true);
+            object result = Cloner.New(type);
             JsonConvert.PopulateObject(json, result, _settings);
             return result;
         }

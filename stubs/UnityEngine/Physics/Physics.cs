@@ -1,0 +1,43 @@
+// Stand-in for Unity's Physics: queries on the default physics world, and gravity.
+namespace UnityEngine
+{
+    public enum QueryTriggerInteraction
+    {
+        UseGlobal = 0,
+        Ignore = 1,
+        Collide = 2
+    }
+
+    public static class Physics
+    {
+        /// <summary>Every layer but Ignore Raycast.</summary>
+        public const int DefaultRaycastLayers = ~(1 << 2);
+
+        public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+
+        /// <summary>Nothing to flush: the stand-in reads transforms as they are.</summary>
+        public static void SyncTransforms()
+        {
+        }
+
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity,
+            int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
+            PhysicsWorld.Default.Raycast(origin, direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
+
+        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = -1,
+            QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
+            PhysicsWorld.Default.Overlap(Shape.Sphere(position, radius), layerMask, queryTriggerInteraction).ToArray();
+
+        public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents) =>
+            OverlapBox(center, halfExtents, Quaternion.identity);
+
+        public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask = -1,
+            QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
+            PhysicsWorld.Default.Overlap(Shape.Box(center, orientation, halfExtents), layerMask, queryTriggerInteraction).ToArray();
+
+        /// <summary>Whether any collider overlaps the capsule between the centres of its end spheres.</summary>
+        public static bool CheckCapsule(Vector3 start, Vector3 end, float radius, int layerMask = DefaultRaycastLayers,
+            QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
+            PhysicsWorld.Default.Overlap(Shape.Capsule(start, end, radius), layerMask, queryTriggerInteraction).Count > 0;
+    }
+}

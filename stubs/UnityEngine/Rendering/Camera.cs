@@ -1,0 +1,32 @@
+// Stand-in for Unity's Camera: field of view and the main camera lookup.
+using System.Linq;
+
+namespace UnityEngine
+{
+    public sealed class Camera : Behaviour
+    {
+        [SerializeField] private float _fieldOfView = 60f;
+
+        public float fieldOfView
+        {
+            get => _fieldOfView;
+            set => _fieldOfView = value;
+        }
+
+        /// <summary>
+        /// The first enabled camera on an active object tagged MainCamera; failing that, the first
+        /// enabled camera on an active object; null when there is none.
+        /// </summary>
+        public static Camera main
+        {
+            get
+            {
+                Camera[] cameras = FindObjectsByType<Camera>(FindObjectsSortMode.None)
+                    .Where(c => c.enabled)
+                    .ToArray();
+
+                return cameras.FirstOrDefault(c => c.CompareTag("MainCamera")) ?? cameras.FirstOrDefault();
+            }
+        }
+    }
+}
