@@ -4,6 +4,7 @@ using Game.Infrastructure.Core.Player.Voice;
 using Game.Infrastructure.Core.Services.Settings;
 using Game.Infrastructure.Injection.ServiceLocator;
 using MetaVoiceChat.Input.Mic;
+using R3;
 using UnityEngine;
 
 namespace Game.Infrastructure.Core.Player

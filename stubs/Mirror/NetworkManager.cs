@@ -162,6 +162,26 @@ namespace Mirror
             LoadOfflineScene();
         }
 
+        // ---- start positions ----
+
+        public static readonly List<Transform> startPositions = new List<Transform>();
+        private static int _startPositionIndex;
+
+        public static void RegisterStartPosition(Transform start) => startPositions.Add(start);
+
+        public static void UnRegisterStartPosition(Transform start) => startPositions.Remove(start);
+
+        /// <summary>The registered start positions in turn, or null when there is none.</summary>
+        public Transform GetStartPosition()
+        {
+            startPositions.RemoveAll(t => t == null);
+
+            if (startPositions.Count == 0)
+                return null;
+
+            return startPositions[_startPositionIndex++ % startPositions.Count];
+        }
+
         // ---- scenes ----
 
         /// <summary>

@@ -18,7 +18,7 @@ namespace Game.Infrastructure.Core.Player.PlayerName
         /// </summary>
         [SerializeField, Range(0, 1f)] private float _maxAlphaDistancePercent = 0.3f;
         
-        private Camera _mainCamera;
+        private UnityEngine.Camera _mainCamera;
         private bool _isLocalPlayer;
 
         public void Setup(bool isLocalPlayer)
@@ -47,7 +47,7 @@ namespace Game.Infrastructure.Core.Player.PlayerName
             // Camera.main is looked up lazily and retried each frame until a camera exists.
             if (_mainCamera == null)
             {
-                _mainCamera = Camera.main;
+                _mainCamera = UnityEngine.Camera.main;
                 if (_mainCamera == null)
                 {
                     return;

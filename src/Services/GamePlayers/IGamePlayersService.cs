@@ -9,5 +9,8 @@ namespace Game.Infrastructure.Core.Services.GamePlayers
         /// Exposes the live synced list, so its change callbacks can be subscribed to directly.
         /// </summary>
         SyncList<string> Players { get; }
+        void AddPlayer(string steamId);
+        void RemovePlayer(string steamId);
+        void KickPlayer(string steamId);
     }
 }

@@ -1,12 +1,12 @@
 using Game.Infrastructure.Injection.ServiceLocator;
+using R3;
 
 namespace Game.Infrastructure.Core.Services.Unlock
 {
-    /// <summary>
-    /// Read-only view; adding unlocks is done through the concrete service.
-    /// </summary>
     public interface IUnlocksService : IService
     {
+        Observable<int> OnItemUnlocked { get; }
         bool IsUnlocked(int id);
+        void Unlock(int id);
     }
 }

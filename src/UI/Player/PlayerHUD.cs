@@ -54,9 +54,9 @@ namespace Game.Infrastructure.Core.UI.Player
             SteamPlayer.LocalPlayerDestroyed += Unsubscribe;
             // Ship events are static, so they are unsubscribed in OnDestroy to keep them from
             // reaching a destroyed HUD.
-            Ship.Ship.ClientCloseRequired += PlayAttention;
-            Ship.Ship.ClientArrived += PlayArrived;
-            Ship.Ship.ClientReturned += OnOrderEnd;
+            Core.Ship.Ship.ClientCloseRequired += PlayAttention;
+            Core.Ship.Ship.ClientArrived += PlayArrived;
+            Core.Ship.Ship.ClientReturned += OnOrderEnd;
 
             if (SteamPlayer.Instance)
             {
@@ -249,9 +249,9 @@ namespace Game.Infrastructure.Core.UI.Player
         {
             SteamPlayer.LocalPlayerSpawned -= Subscribe;
             SteamPlayer.LocalPlayerDestroyed -= Unsubscribe;
-            Ship.Ship.ClientCloseRequired -= PlayAttention;
-            Ship.Ship.ClientArrived -= PlayArrived;
-            Ship.Ship.ClientReturned -= OnOrderEnd;
+            Core.Ship.Ship.ClientCloseRequired -= PlayAttention;
+            Core.Ship.Ship.ClientArrived -= PlayArrived;
+            Core.Ship.Ship.ClientReturned -= OnOrderEnd;
 
             _moneySubscription?.Dispose();
             _staminaSubscription?.Dispose();

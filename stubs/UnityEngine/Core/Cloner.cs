@@ -207,3 +207,36 @@ namespace UnityEngine
         }
     }
 }
+
+namespace UnityEngine
+{
+    /// <summary>Stand-in for Unity's AsyncInstantiateOperation: the copies are made at once, so it is already done.</summary>
+    public sealed class AsyncInstantiateOperation<T> : AsyncOperation where T : Object
+    {
+        internal AsyncInstantiateOperation(T[] result)
+        {
+            Result = result;
+            Complete();
+        }
+
+        public T[] Result { get; }
+
+        public Awaiter GetAwaiter() => new Awaiter(this);
+
+        public readonly struct Awaiter : System.Runtime.CompilerServices.INotifyCompletion
+        {
+            private readonly AsyncInstantiateOperation<T> _operation;
+
+            internal Awaiter(AsyncInstantiateOperation<T> operation)
+            {
+                _operation = operation;
+            }
+
+            public bool IsCompleted => true;
+
+            public T[] GetResult() => _operation.Result;
+
+            public void OnCompleted(System.Action continuation) => continuation();
+        }
+    }
+}

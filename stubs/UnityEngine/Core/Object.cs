@@ -71,6 +71,9 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
             Cloner.Instantiate(original, parent, position, rotation);
 
+        public static AsyncInstantiateOperation<T> InstantiateAsync<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
+            new AsyncInstantiateOperation<T>(new[] { Instantiate(original, position, rotation) });
+
         public static void Destroy(Object obj) => Destroy(obj, 0f);
 
         public static void Destroy(Object obj, float t)

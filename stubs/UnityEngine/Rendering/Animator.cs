@@ -8,6 +8,10 @@ namespace UnityEngine
     {
     }
 
+    public class AnimatorOverrideController : RuntimeAnimatorController
+    {
+    }
+
     /// <summary>
     /// Keeps what the game sets; there is no state machine, so triggers stay set until reset and
     /// a played state stays until another is played on its layer. Parameters are keyed by hash,

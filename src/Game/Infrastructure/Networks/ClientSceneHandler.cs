@@ -1,3 +1,4 @@
+using Game.Infrastructure.Networks.Messages;
 using Mirror;
 using UnityEngine.SceneManagement;
 

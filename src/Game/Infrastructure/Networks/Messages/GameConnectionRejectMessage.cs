@@ -1,0 +1,9 @@
+using Mirror;
+
+namespace Game.Infrastructure.Networks.Messages
+{
+    public struct GameConnectionRejectMessage : NetworkMessage
+    {
+        public string Reason;
+    }
+}

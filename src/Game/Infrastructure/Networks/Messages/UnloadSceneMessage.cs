@@ -1,0 +1,9 @@
+using Mirror;
+
+namespace Game.Infrastructure.Networks.Messages
+{
+    public struct UnloadSceneMessage : NetworkMessage
+    {
+        public string sceneName;
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+using UnityEngine;
+
+namespace Game.Infrastructure.Utils
+{
+    [Serializable]
+    public struct HDRColor
+    {
+        public Color Color;
+    }
+}

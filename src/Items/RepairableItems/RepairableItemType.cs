@@ -1,0 +1,9 @@
+namespace Game.Infrastructure.Core.Items.RepairableItems
+{
+    public enum RepairableItemType
+    {
+        FuseBox,
+        Hole,
+        Ventilation
+    }
+}
