@@ -1,14 +1,34 @@
-using System.Collections.Generic;
-using Game.Infrastructure.Injection;
+using UnityEngine;
 
 namespace Host.Scenes
 {
-    /// <summary>The Game scene: the ship, the crew's services and what the players use.</summary>
-    public static class GameScene
+    /// <summary>
+    /// The Game scene: the crew's services, the ship and what the players use. Each part is built
+    /// in its own file.
+    /// </summary>
+    public static partial class GameScene
     {
+        /// <summary>The scene's UI canvas, which every part's views go under.</summary>
+        internal static Transform Canvas { get; private set; }
+
         public static void Build()
         {
-            Host.Build.Add<SceneContext>("SceneContext", null, ("_installers", new List<MonoInstaller>()));
+            Canvas = Host.Build.Add<Canvas>("Canvas", null).transform;
+            BuildServices();
+            BuildSpace();
+            BuildUi();
+            BuildItems();
+            BuildShip();
+            BuildStationEntrance();
+            BuildShop();
         }
+
+        static partial void BuildServices();
+        static partial void BuildSpace();
+        static partial void BuildUi();
+        static partial void BuildItems();
+        static partial void BuildShip();
+        static partial void BuildStationEntrance();
+        static partial void BuildShop();
     }
 }
