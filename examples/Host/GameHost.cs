@@ -1,9 +1,17 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using System.Text;
+using Game.Infrastructure.Core.Player;
+using Game.Infrastructure.Core.Player.Charge;
+using Game.Infrastructure.Core.Player.Inventory;
+using Game.Infrastructure.Core.Player.Movement;
+using Game.Infrastructure.Core.Player.Stamina;
+using MetaVoiceChat.Input.Mic;
 using Mirror;
 using Steamworks;
 using TMPro;
+using Unity.Cinemachine;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -22,6 +30,7 @@ namespace Host
             SceneManager.RegisterScene("MainMenu", Scenes.MainMenuScene.Build);
             SceneManager.RegisterScene("Lobby", Scenes.LobbyScene.Build);
             SceneManager.RegisterScene("Game", Scenes.GameScene.Build);
+            SceneManager.RegisterScene("GenerationTest", Scenes.StationScene.Build);
             SceneManager.LoadScene("MainMenu");
             RunFrames(2);
         }
@@ -65,6 +74,15 @@ namespace Host
                     CSteamID friend = Friend(words[1]);
                     SteamFriends.InviteLocalUser(friend, SteamMatchmaking.CreateFriendLobby(friend));
                     break;
+                case "mouse":
+                    Input.AddMouseDelta(new Vector2(Number(words[1]), Number(words[2])));
+                    break;
+                case "look":
+                    Look(words);
+                    break;
+                case "speak":
+                    Speak(Number(words[1]));
+                    break;
                 case "screen":
                     Screen();
                     break;
@@ -95,6 +113,27 @@ namespace Host
         private static T Find<T>(string name) where T : Component =>
             UnityEngine.Object.FindObjectsByType<T>(FindObjectsSortMode.None).FirstOrDefault(c => c.name == name)
             ?? throw new ArgumentException($"no active {typeof(T).Name} named {name}");
+
+        private static Transform LocalPlayer() =>
+            NetworkClient.localPlayer != null && NetworkClient.localPlayer.TryGetComponent(out SteamPlayer player)
+                ? player.transform
+                : throw new InvalidOperationException("no local player in the game");
+
+        /// <summary>Aims the local player's camera: pan and tilt toward the object's position, or to the given angles.</summary>
+        private static void Look(string[] words)
+        {
+            var panTilt = LocalPlayer().GetComponentInChildren<CinemachinePanTilt>();
+            Vector3 to = words.Length > 2 ? Vector3.zero : Find<Transform>(words[1]).position - panTilt.transform.position;
+            panTilt.PanAxis.Value = words.Length > 2 ? Number(words[1]) : Mathf.Atan2(to.x, to.z) * Mathf.Rad2Deg;
+            panTilt.TiltAxis.Value = words.Length > 2 ? Number(words[2]) : -Mathf.Atan2(to.y, new Vector2(to.x, to.z).magnitude) * Mathf.Rad2Deg;
+        }
+
+        /// <summary>One 20 ms microphone frame at 48 kHz (a 200 Hz square wave of this level) for the local player's voice input.</summary>
+        private static void Speak(float level)
+        {
+            float[] samples = Enumerable.Range(0, 960).Select(i => i / 120 % 2 == 0 ? level : -level).ToArray();
+            LocalPlayer().GetComponentInChildren<VcMicAudioInput>().Capture(samples);
+        }
 
         private static void Click(string name)
         {
@@ -129,6 +168,16 @@ namespace Host
             string scenes = string.Join(", ", Enumerable.Range(0, SceneManager.sceneCount).Select(i => SceneManager.GetSceneAt(i).name));
             string network = NetworkServer.active ? "host" : NetworkClient.active ? "client of " + NetworkManager.singleton.networkAddress : "offline";
             Console.WriteLine($"== screen: {scenes} ({network})");
+            Console.WriteLine($"cursor: {(Cursor.visible ? "visible" : "hidden")}, {(Cursor.lockState == CursorLockMode.Locked ? "locked" : "unlocked")}");
+
+            if (NetworkClient.localPlayer != null && NetworkClient.localPlayer.TryGetComponent(out PlayerMovement movement))
+                PrintPlayer(movement);
+
+            // The local player's inventory: each taken slot's item and state.
+            if (NetworkClient.localPlayer != null && NetworkClient.localPlayer.TryGetComponent(out PlayerInventory inventory))
+                foreach ((ItemSlot slot, int i) in inventory.Slots.Select((s, i) => (s, i)).Where(x => !x.s.IsEmpty))
+                    Console.WriteLine($"slot {i + 1}: {Scenes.ItemAssets.Database.Items.First(d => d.Id == slot.Id).name} "
+                        + Encoding.UTF8.GetString(slot.State ?? Array.Empty<byte>()));
 
             foreach (Transform t in UnityEngine.Object.FindObjectsByType<Transform>(FindObjectsSortMode.None))
             {
@@ -136,7 +185,8 @@ namespace Host
                     Console.WriteLine($"text {t.name}: {text.text}");
 
                 if (t.TryGetComponent(out Image image) && image.isActiveAndEnabled)
-                    Console.WriteLine($"image {t.name}: fill {image.fillAmount.ToString("F2", CultureInfo.InvariantCulture)}");
+                    Console.WriteLine($"image {t.name}: fill {image.fillAmount.ToString("F2", CultureInfo.InvariantCulture)}"
+                        + (string.IsNullOrEmpty(image.sprite?.name) ? "" : " " + image.sprite.name));
 
                 if (t.TryGetComponent(out Toggle toggle) && toggle.isActiveAndEnabled)
                     Console.WriteLine($"toggle {t.name}: " + (toggle.isOn ? "on" : "off"));
@@ -144,6 +194,46 @@ namespace Host
                 if (t.TryGetComponent(out Button button) && button.isActiveAndEnabled)
                     Console.WriteLine($"button {t.name}" + (button.interactable ? "" : " (not interactable)"));
             }
+
+            // Meshes: those of the station, and those the host hides.
+            var block = new MaterialPropertyBlock();
+
+            foreach (Renderer mesh in UnityEngine.Object.FindObjectsByType<Renderer>(FindObjectsSortMode.None))
+            {
+                if (!mesh.enabled || mesh.gameObject.scene.name == "GenerationTest")
+                    Console.WriteLine($"mesh {mesh.name} in {mesh.gameObject.scene.name} at {mesh.bounds.center} size {mesh.bounds.size}" + (mesh.enabled ? "" : " (hidden)"));
+
+                // Colours given by property blocks (the charge indicator's segments) or materials (a battery's charge).
+                mesh.GetPropertyBlock(block);
+                Color colour = block.GetColor("_BaseColor") != default ? block.GetColor("_BaseColor")
+                    : mesh.sharedMaterials.Select(m => m != null ? m.GetColor("_BaseColor") : default).FirstOrDefault(c => c != default);
+
+                if (colour != default)
+                    Console.WriteLine($"colour {mesh.name}: {colour}");
+            }
+
+            // The ship's views: warp effects playing, camera shake, the light direction given to shaders.
+            foreach (UnityEngine.VFX.VisualEffect effect in UnityEngine.Object.FindObjectsByType<UnityEngine.VFX.VisualEffect>(FindObjectsSortMode.None).Where(e => e.IsPlaying))
+                Console.WriteLine($"effect {effect.name}: playing");
+
+            foreach (CinemachineBasicMultiChannelPerlin noise in UnityEngine.Object.FindObjectsByType<CinemachineBasicMultiChannelPerlin>(FindObjectsSortMode.None).Where(n => n.AmplitudeGain != 0f))
+                Console.WriteLine($"shake {noise.name}: amplitude {noise.AmplitudeGain.ToString("F2", CultureInfo.InvariantCulture)}");
+
+            if (Shader.GetGlobalVector("_LightDirectionVec") != Vector4.zero)
+                Console.WriteLine($"light direction {Shader.GetGlobalVector("_LightDirectionVec")}");
+        }
+
+        /// <summary>The local player's state: movement state, position, stamina, charge, ground, view and head.</summary>
+        private static void PrintPlayer(PlayerMovement movement)
+        {
+            string F(float value) => value.ToString("0.##", CultureInfo.InvariantCulture);
+            Vector3 p = movement.transform.position;
+            var panTilt = movement.GetComponentInChildren<CinemachinePanTilt>(true);
+            string head = movement.transform.Find("Visuals/Body/Head/Heads").Cast<Transform>().FirstOrDefault(h => h.gameObject.activeSelf)?.name;
+            Console.WriteLine($"player: {movement.Context.CurrentState.GetType().Name}, position ({F(p.x)}, {F(p.y)}, {F(p.z)}), "
+                + $"stamina {F(movement.GetComponent<PlayerStamina>().CurrentStamina.CurrentValue)}, charge {F(movement.GetComponent<PlayerCharge>().Charge)}, "
+                + (movement.GetComponent<CharacterController>().isGrounded ? "grounded" : "airborne")
+                + $", view (yaw {F(panTilt.PanAxis.Value)}, pitch {F(panTilt.TiltAxis.Value)}, fov {F(panTilt.GetComponent<CinemachineCamera>().Lens.FieldOfView)}), head {head}");
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Cysharp.Threading.Tasks;
 using Game.Infrastructure.Core.Interactions.World;
 using Game.Infrastructure.Core.Player;
@@ -303,6 +304,30 @@ namespace Game.Infrastructure.Core.Ship
         [Server]
         private void Load()
         {
+            var path = System.IO.Path.Combine(Application.persistentDataPath, SavePath, FileName);
+
+            if (!System.IO.File.Exists(path))
+            {
+                return;
+            }
+
+            _data = JsonUtility.FromJson<ShipData>(System.IO.File.ReadAllText(path));
+
+            // Each saved item comes back aboard with its saved state; ids no longer in the
+            // database are skipped.
+            foreach (var saved in _data.Items)
+            {
+                var itemData = _itemsDatabase.Items.FirstOrDefault(i => i.Id == saved.Id);
+
+                if (itemData == null || itemData.WorldItemPrefab == null)
+                {
+                    continue;
+                }
+
+                var item = Instantiate(itemData.WorldItemPrefab, transform.position, transform.rotation);
+                item.Initialize(saved.Data);
+                NetworkServer.Spawn(item.gameObject);
+            }
         }
 
         [ClientRpc]

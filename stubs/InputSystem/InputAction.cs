@@ -48,6 +48,9 @@ namespace UnityEngine.InputSystem
         public bool enabled { get; private set; }
         public bool inProgress { get; private set; }
 
+        /// <summary>How many times this action was enabled: one disabled and enabled again starts afresh.</summary>
+        internal int EnableCount { get; private set; }
+
         private bool IsComposite => _up != null;
 
         /// <summary>
@@ -71,6 +74,7 @@ namespace UnityEngine.InputSystem
                 return;
             }
             enabled = true;
+            EnableCount++;
             InputSystem.AddEnabledAction(this);
         }
 

@@ -58,10 +58,10 @@ namespace UnityEngine.InputSystem
         private static void NotifyActions(string control)
         {
             // Callbacks may enable or disable actions: actions enabled meanwhile do not see this
-            // change, and ones disabled meanwhile are skipped.
-            foreach (InputAction action in _enabledActions.ToArray())
+            // change, and ones disabled meanwhile (even if enabled again) are skipped.
+            foreach ((InputAction action, int enableCount) in _enabledActions.ConvertAll(a => (a, a.EnableCount)))
             {
-                if (action.enabled && action.IsBoundTo(control))
+                if (action.enabled && action.EnableCount == enableCount && action.IsBoundTo(control))
                 {
                     action.OnControlChanged();
                 }

@@ -546,8 +546,9 @@ namespace Mirror
 
             identity.observers.Clear();
             identity.HostVisible = null;
+            // The net id is kept, as a destroyed object keeps it until it is gone (the game dedups
+            // repeated trigger hits of one object by it).
             identity.isServer = false;
-            identity.netId = 0;
         }
 
         internal static bool IsSpawned(NetworkIdentity identity) =>

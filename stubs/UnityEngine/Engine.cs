@@ -44,6 +44,7 @@ namespace UnityEngine
         /// <summary>Builds a prefab or other asset: objects made inside are in no scene and get no lifecycle calls.</summary>
         public static T BuildAsset<T>(Func<T> build)
         {
+            bool outer = Runtime.BuildingAssets;
             Runtime.BuildingAssets = true;
 
             try
@@ -52,7 +53,7 @@ namespace UnityEngine
             }
             finally
             {
-                Runtime.BuildingAssets = false;
+                Runtime.BuildingAssets = outer;
             }
         }
     }

@@ -19,7 +19,8 @@ namespace Host.Scenes
             Host.Build.Add<SceneContext>("SceneContext", null, ("_installers", new List<MonoInstaller>()));
             LobbyPlayer lobbyPlayer = LobbyScene.PlayerPrefab();
             GameNetworkManager networkManager = Host.Build.Add<GameNetworkManager>("NetworkManager", null,
-                ("_lobbyPlayerPrefab", lobbyPlayer));
+                ("_lobbyPlayerPrefab", lobbyPlayer), ("_gamePlayerPrefab", PlayerPrefab.Prefab));
+            Host.Build.Add<CustomSceneInterestManagement>(networkManager.gameObject);
             networkManager.playerPrefab = lobbyPlayer.gameObject;
             networkManager.onlineScene = "Lobby";
             networkManager.offlineScene = "MainMenu";

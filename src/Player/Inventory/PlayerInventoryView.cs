@@ -175,8 +175,11 @@ namespace Game.Infrastructure.Core.Player.Inventory
         {
             // Every slot is dropped at the player's own position; slots with no known item or no
             // world prefab are skipped and keep their contents.
-            foreach (var slot in _playerInventory.Slots)
+            var slots = _playerInventory.Slots;
+
+            for (int index = 0; index < slots.Count; index++)
             {
+                var slot = slots[index];
                 var itemData = _itemsDatabase.Items.FirstOrDefault(i => i.Id == slot.Id);
 
                 if (itemData == null || itemData.WorldItemPrefab == null)
@@ -189,8 +192,11 @@ namespace Game.Infrastructure.Core.Player.Inventory
                     gameObject.scene.name);
                 NetworkServer.Spawn(newWorldItem.gameObject);
 
-                _playerInventory.RemoveItem(slot.Id);
+                slots[index] = new ItemSlot();
             }
+
+            // RemoveItem empties only the selected slot, so every dropped slot is emptied here.
+            _playerInventory.Initialize(slots);
         }
 
         private void OnInventorySlotChanged(int index, int itemId)

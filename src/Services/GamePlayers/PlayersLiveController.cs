@@ -82,12 +82,13 @@ namespace Game.Infrastructure.Core.Services.GamePlayers
             
             foreach (var player in _players)
             {
-                // Charge is reset for everyone, but only players whose IsDead is true are
+                // Charge is reset for everyone, but only players dead before the reset are
                 // respawned at the respawn point.
+                var wasDead = player.IsDead;
                 if (player.TryGetComponent(out PlayerCharge charge)) 
                     charge.ResetCharge();
                 
-                if (player.IsDead == false)
+                if (wasDead == false)
                     continue;
                 
                 gameManager!.Respawn(player.netIdentity, _respawnPosition.position);

@@ -70,6 +70,9 @@ namespace Game.Infrastructure.Core.Player.Movement.States
 
             CheckJumpBuffer(context);
 
+            if (context.CurrentState != this)
+                return;
+
             if (context.CharacterController.isGrounded)
             {
                 // Landing always leads to walking or idle, even while run or crouch is held; those

@@ -1,0 +1,83 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class GameUiTests
+    {
+        private const string Green = "RGBA(0.200, 2.000, 0.400, 1.000)";
+
+        private static string[] InGame(params string[] commands) =>
+            new[] { "click HostButton", "wait 0.1", "click ReadyButton", "wait 0.1", "click StartGameButton", "wait 0.2" }
+                .Concat(commands).ToArray();
+
+        [Fact]
+        public void HudShowsMoneyAndFullChargeInPercentAndTheIndicatorLightsEverySegment()
+        {
+            var run = new HostRun().Run(InGame("screen"));
+
+            Assert.Contains("text MoneyText: 0$", run.Output);
+            Assert.Contains("text CountMoneyText: 0", run.Output);
+            Assert.Contains("text ChargeText: 100%", run.Output);
+            Assert.Contains($"colour ChargeSegment1: {Green}", run.Output);
+            Assert.Contains($"colour ChargeSegment3: {Green}", run.Output);
+            Assert.DoesNotContain("button ContinueButton", run.Output);
+            Assert.DoesNotContain("button DismissButton", run.Output);
+        }
+
+        [Fact]
+        public void ChargeTextFollowsTheDrainAndHudHidesWhileSpectating()
+        {
+            var run = new HostRun().Run(InGame("look Lever", "hold e 0.6", "wait 10", "screen",
+                "look Shredder", "hold w 2", "wait 0.1", "screen"));
+            string[] screens = run.Output.Split("== screen");
+
+            float charge = float.Parse(Regex.Match(screens[1], @"charge ([\d.]+),").Groups[1].Value, CultureInfo.InvariantCulture);
+
+            Assert.InRange(charge, 90f, 99.4f);
+            Assert.Contains($"text ChargeText: {Math.Round(charge)}%", screens[1]);
+            Assert.Contains("charge 0", screens[2]);
+            Assert.DoesNotContain("text ChargeText", screens[2]);
+            Assert.DoesNotContain("text MoneyText", screens[2]);
+        }
+
+        [Fact]
+        public void EscapePausesWithFreeCursorAndBackOrContinueResumesAndLeaveLeavesTheLobby()
+        {
+            var run = new HostRun().Run(InGame("press escape", "release escape", "press w", "wait 0.2", "screen", "release w",
+                "click SettingsButton", "wait 0.1", "screen", "press escape", "release escape", "press w", "wait 0.2", "screen",
+                "release w",
+                "press escape", "release escape", "click ContinueButton", "wait 0.1", "screen",
+                "press escape", "release escape", "click LeaveButton", "wait 0.2", "screen"));
+            string[] screens = run.Output.Split("== screen");
+
+            Assert.Contains("cursor: visible, unlocked", screens[1]);
+            Assert.Contains("player: IdleState", screens[1]);
+            Assert.Contains("button ContinueButton", screens[1]);
+            Assert.Contains("button LeaveButton", screens[1]);
+            Assert.Contains("button InputTab (not interactable)", screens[2]);
+            Assert.Contains("cursor: hidden, locked", screens[3]);
+            Assert.Contains("player: WalkingState", screens[3]);
+            Assert.DoesNotContain("button ContinueButton", screens[3]);
+            Assert.DoesNotContain("button InputTab", screens[3]);
+            Assert.Contains("cursor: hidden, locked", screens[4]);
+            Assert.DoesNotContain("button ContinueButton", screens[4]);
+            Assert.Contains("[Steam] left lobby", run.Output);
+            Assert.Contains(": MainMenu (offline)", screens[5]);
+        }
+
+        [Fact]
+        public void PlayerListShowsOwnRowWithPersonaNameButNoKickButtonOrVolumeSlider()
+        {
+            var run = new HostRun().Run(InGame("press escape", "wait 0.1", "screen", "set VolumeSlider 1"));
+
+            Assert.Single(run.Output.Split("text PlayerListName:").Skip(1));
+            Assert.Contains("text PlayerListName: Player", run.Output);
+            Assert.DoesNotContain("KickButton", run.Output);
+            Assert.Contains("> set VolumeSlider 1: no active Transform named VolumeSlider", run.Output);
+        }
+    }
+}

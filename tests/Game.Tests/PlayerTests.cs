@@ -1,0 +1,162 @@
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class PlayerTests
+    {
+        private const string LocalSteamId = "76561198000000001";
+        private static readonly string[] ToGame = { "click HostButton", "wait 0.1", "click ReadyButton", "wait 0.1", "click StartGameButton", "wait 0.3" };
+
+        /// <summary>Out of the ship along the way to the station entrance, then facing west.</summary>
+        private static readonly string[] Out = { "look Entrance", "hold w 2", "look -90 0" };
+
+        private static HostRun Play(params object[] commands) =>
+            new HostRun().Run(ToGame.Concat(commands.SelectMany(c => c as string[] ?? new[] { (string)c })).ToArray());
+
+        /// <summary>The local player's lines that screen printed, in order.</summary>
+        private static string[] Player(HostRun run) => Regex.Matches(run.Output, "player: .*").Select(m => m.Value).ToArray();
+
+        private static float[] Position(string line) =>
+            Regex.Match(line, @"position \(([^)]*)\)").Groups[1].Value.Split(", ").Select(Number).ToArray();
+
+        private static float Stamina(string line) => Number(Regex.Match(line, @"stamina ([\d.]+)").Groups[1].Value);
+
+        private static float Number(string text) => float.Parse(text, CultureInfo.InvariantCulture);
+
+        private static int Count(string text, string part) => Regex.Matches(text, Regex.Escape(part)).Count;
+
+        [Fact]
+        public void SpawnInitialisesQuotaAndRestoresSavedInventory()
+        {
+            var run = new HostRun();
+            Directory.CreateDirectory(Path.Combine(run.DataDir, "Saves"));
+            File.WriteAllText(Path.Combine(run.DataDir, $"Saves/player_{LocalSteamId}.json"),
+                $"{{\"SteamId\":\"{LocalSteamId}\",\"InventorySlots\":[{{\"Id\":{Animator.StringToHash("Kefir")}}},{{\"Id\":0}},{{\"Id\":0}},{{\"Id\":0}}]}}");
+            run.Run(ToGame.Append("screen").ToArray());
+
+            Assert.Contains("Quota initialized, current: { number: 0, quota: 150, remaining: 3 }", run.Output);
+            Assert.StartsWith("player: IdleState, position (0, 0, 0), stamina 100, charge 100, grounded", Player(run)[0]);
+            Assert.Contains("slot 1: Kefir", run.Output);
+        }
+
+        [Fact]
+        public void WalkingForwardMovesThePlayerThenItIdlesWithFootsteps()
+        {
+            var run = Play("hold w 1", "screen", "wait 0.2", "screen");
+            string[] player = Player(run);
+
+            Assert.StartsWith("player: WalkingState", player[0]);
+            Assert.True(Position(player[0])[2] > 1f);
+            Assert.StartsWith("player: IdleState", player[1]);
+            Assert.Matches(@"\[Audio\] (Left|Right)Foot plays Footstep\d \(one shot\)", run.Output);
+            Assert.Contains("[Audio] SuitNoise plays SuitNoise", run.Output);
+        }
+
+        [Fact]
+        public void RunningDrainsStaminaWhichRefillsAfterAPause()
+        {
+            var run = Play(Out, "press leftShift", "hold w 2", "screen", "release leftShift", "wait 0.5", "screen", "wait 2.5", "screen");
+            string[] player = Player(run);
+
+            Assert.Matches(@"\[Audio\] (Left|Right)Foot plays FootstepRun\d", run.Output);
+            Assert.StartsWith("player: RunningState", player[0]);
+            Assert.InRange(Stamina(player[0]), 45f, 55f);
+            Assert.Matches(@"image StaminaFill: fill 0\.[45]\d", run.Output);
+            Assert.Equal(Stamina(player[0]), Stamina(player[1]));
+            Assert.Equal(Stamina(player[1]) + 30f, Stamina(player[2]), 0.5f);
+        }
+
+        [Fact]
+        public void JumpCostsStaminaAndOnlyAPressJustBeforeLandingIsBuffered()
+        {
+            var run = Play("press space", "release space", "wait 0.1", "screen", "wait 0.2", "press space", "release space",
+                "wait 0.2", "press space", "release space", "wait 0.8", "screen");
+            string[] player = Player(run);
+
+            Assert.StartsWith("player: JumpingState", player[0]);
+            Assert.Contains("stamina 85,", player[0]);
+            Assert.EndsWith("Jumping Falling Jumping Falling Idle", string.Join(" ", Regex.Matches(run.Output, @"Entering (\w+)State").Select(m => m.Groups[1].Value)));
+            Assert.StartsWith("player: IdleState, position (0, 0, 0), stamina 70, charge 100, grounded", player[1]);
+        }
+
+        [Fact]
+        public void CrouchingStaysDownUnderTheLowCeilingAndStandsOutsideIt()
+        {
+            var run = Play("look Entrance", "hold w 2", "look LowCeiling", "press leftCtrl", "hold w 2", "release leftCtrl", "wait 0.5", "screen",
+                "look -90 0", "hold w 2.5", "screen");
+            string[] player = Player(run);
+
+            Assert.StartsWith("player: CrouchState", player[0]);
+            Assert.True(Position(player[0])[2] < -9.5f);
+            Assert.StartsWith("player: WalkingState", player[1]);
+        }
+
+        [Fact]
+        public void LookSettingsReachTheCameraWhichMovementFollows()
+        {
+            var run = new HostRun().Run(new[] { "click SettingsButton", "set Sensitivity 20", "click GraphicsTab", "set FOV 90", "click BackButton" }
+                .Concat(ToGame).Concat(new[] { "mouse 300 100", "wait 0.1", "screen", "hold w 0.5", "screen" }).ToArray());
+            string[] player = Player(run);
+            float[] position = Position(player[1]);
+
+            Assert.Contains("view (yaw 60, pitch -20, fov 90)", player[0]);
+            Assert.True(position[0] > 1f && position[2] > 0.5f && position[0] > position[2]);
+        }
+
+        [Fact]
+        public void OutsideTheGravityZoneThePlayerFloatsIn3DAndWalksAgainInside()
+        {
+            var run = Play(Out, "hold w 5", "screen", "look -90 -60", "hold w 1", "screen", "look 90 0", "hold w 3", "wait 0.5", "screen");
+            string[] player = Player(run);
+
+            Assert.StartsWith("player: ZeroGravityState", player[0]);
+            Assert.True(Position(player[1])[1] > 1f);
+            Assert.Matches(@"Entering ZeroGravityState[\s\S]*Entering FallingState[\s\S]*Entering (Walking|Idle)State", run.Output);
+            Assert.Contains("grounded", player[2]);
+        }
+
+        [Fact]
+        public void NameTagsShowOnlyOtherPlayersAndOnlyNearby()
+        {
+            var run = Play("screen", Out, "hold w 5", "join Bob", "wait 0.2", "screen", "look 90 0", "hold w 3", "screen");
+            string[] screens = run.Output.Split("== screen");
+
+            Assert.Equal(0, Count(screens[1], "text NameTag"));
+            Assert.Equal(0, Count(screens[2], "text NameTag"));
+            Assert.Equal(1, Count(screens[3], "text NameTag"));
+        }
+
+        [Fact]
+        public void SkinChosenInTheLobbyIsAppliedToThePlayer()
+        {
+            var run = new HostRun().Run("click HostButton", "wait 0.1", "click HeadNext", "click ReadyButton", "wait 0.1",
+                "click StartGameButton", "wait 0.3", "screen");
+
+            Assert.Contains("head Head1", Player(run)[0]);
+        }
+
+        [Fact]
+        public void PushToTalkMutesExceptWhileHeldPlusATailAndInputVolumeScales()
+        {
+            var run = new HostRun().Run(new[] { "click SettingsButton", "click AudioTab", "set PushToTalk true", "set InputVolume 0.1", "click BackButton" }
+                .Concat(ToGame).Concat(new[] { "speak 0.8", "press v", "speak 0.8", "release v", "wait 0.3", "speak 0.6", "wait 0.3", "speak 0.8" }).ToArray());
+
+            Assert.Contains("[Voice] Voice records from Stand-in Microphone", run.Output);
+            Assert.Equal(1, Count(run.Output, "sends frame: level 0.40"));
+            Assert.Equal(1, Count(run.Output, "sends frame: level 0.30"));
+        }
+
+        [Fact]
+        public void WithoutPushToTalkTheMicStaysOpen()
+        {
+            var run = Play("speak 0.8");
+
+            Assert.Contains("[Voice] Voice sends frame: level 0.80", run.Output);
+        }
+    }
+}

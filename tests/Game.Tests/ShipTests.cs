@@ -1,0 +1,156 @@
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class ShipTests
+    {
+        private static readonly string[] ToGame = { "click HostButton", "wait 0.1", "click ReadyButton", "wait 0.1", "click StartGameButton", "wait 0.2" };
+        private static readonly string[] Fly = { "look Lever", "hold e 0.6", "wait 6" };
+        private static readonly string[] IntoShredder = { "look Shredder", "hold w 1" };
+        private static readonly string[] Outside = { "look Entrance", "hold w 2" };
+
+        private static string[] Play(params object[] parts) =>
+            ToGame.Concat(parts.SelectMany(p => p as string[] ?? new[] { (string)p })).ToArray();
+
+        private static string[] Screens(HostRun run) => run.Output.Split("== screen").Skip(1).ToArray();
+
+        private static int Count(string text, string part) => Regex.Matches(text, Regex.Escape(part)).Count;
+
+        private static HostRun WithSave(string file, string json)
+        {
+            var run = new HostRun();
+            Directory.CreateDirectory(Path.Combine(run.DataDir, "Saves"));
+            File.WriteAllText(Path.Combine(run.DataDir, "Saves", file), json);
+            return run;
+        }
+
+        [Fact]
+        public void LeverFliesToStationShowsDaysRemainingAndOpensDoors()
+        {
+            var run = new HostRun().Run(Play("look Lever", "wait 0.1", "screen", "hold e 0.6", "screen", "wait 6", "screen"));
+            string[] screens = Screens(run);
+
+            Assert.Contains("text InteractionHint: Fly to the order", screens[0]);
+            Assert.DoesNotContain("InteractionHint: ", screens[1]);
+            Assert.Contains(": Game, GenerationTest (host)", screens[2]);
+            Assert.Contains("text ArrivedText: 3", screens[2]);
+            Assert.Contains("text InteractionHint: Return", screens[2]);
+            Assert.Contains("[Audio] DoorAudio plays DoorOpen", run.Output);
+        }
+
+        [Fact]
+        public void ChargeDrainsOnlyWhileTheGameRuns()
+        {
+            var run = new HostRun().Run(Play("wait 2", "screen", Fly, "wait 2", "screen", "hold e 0.6", "wait 15.2", "wait 2", "screen"));
+            string[] screens = Screens(run);
+
+            Assert.Contains("charge 100,", screens[0]);
+            Assert.Contains("text ChargeText: 99%", screens[1]);
+            Assert.Contains("charge 100,", screens[2]);
+            Assert.Contains("text ChargeText: 100%", screens[2]);
+        }
+
+        [Fact]
+        public void ReturnWarnsKillsThoseOutsideDestroysItemsOutsideSavesThoseAboardAndRespawnsTheDead()
+        {
+            var run = new HostRun().Run(Play(Fly, "look Scanner", "hold e 0.1", "look Lever", "hold e 0.6", Outside, "wait 1", "screen",
+                "wait 9.5", "screen", "wait 5.2", "screen"));
+            string[] screens = Screens(run);
+
+            Assert.Matches("text AttentionText: [78]\n", screens[0]);
+            Assert.Contains("[Ship]: Player out the ship", run.Output);
+            Assert.Contains("charge 0,", screens[1]);
+            Assert.DoesNotContain("text ChargeText", screens[1]);
+            Assert.Contains("Day passed, current: { number: 0, quota: 150, remaining: 2 }", run.Output);
+            Assert.Contains("position (0, 0, 0), stamina 100, charge 100,", screens[2]);
+            Assert.Contains("text OrderEndText: 0", screens[2]);
+            Assert.DoesNotContain("Scanner", screens[2]);
+            string save = run.File("Saves/ship_save.json");
+            Assert.Equal(6, Count(save, "\"Id\""));
+            Assert.DoesNotContain(Animator.StringToHash("Scanner").ToString(), save);
+        }
+
+        [Fact]
+        public void ShipReturnsByItselfWhenEveryoneIsDead()
+        {
+            var run = new HostRun().Run(Play(Fly, IntoShredder, "wait 16", "screen"));
+
+            Assert.Contains("[Audio] ShredderAudio plays Shred", run.Output);
+            Assert.Contains("[Audio] DoorAudio plays DoorClose", run.Output);
+            Assert.Contains("Day passed, current: { number: 0, quota: 150, remaining: 2 }", run.Output);
+            Assert.Contains("charge 100,", Screens(run)[0]);
+        }
+
+        [Fact]
+        public void OverdueQuotaShowsNoticeKillsEveryoneClearsSavesAndShowsLosePanel()
+        {
+            var run = WithSave("quota_save.json", "{\"_quotaNumber\":0,\"_remainingDays\":1}");
+            File.WriteAllText(Path.Combine(run.DataDir, "Saves/player_1.json"), "{}");
+            run.Run(Play(Fly, "hold e 0.6", "wait 15.2", "screen", "wait 3", "screen", "wait 4", "screen", "click RetryButton", "wait 0.3"));
+            string[] screens = Screens(run);
+
+            Assert.Contains("Removed all money: 0", run.Output);
+            Assert.Contains("text PaymentOverdueText: Payment overdue", screens[0]);
+            Assert.Contains("charge 0,", screens[1]);
+            Assert.Contains("text LoseText: Quota failed", screens[2]);
+            Assert.Contains("button RetryButton", screens[2]);
+            Assert.False(File.Exists(Path.Combine(run.DataDir, "Saves/player_1.json")));
+            Assert.Contains("Quota initialized, current: { number: 0, quota: 150, remaining: 3 }", run.Output.Split("Quota expired")[1]);
+        }
+
+        [Fact]
+        public void ItemDroppedInShredderPaysOnceAndVanishes()
+        {
+            var run = new HostRun().Run(Play("look Kefir", "hold e 0.1", "look Shredder", "hold g 0.5", "wait 1", "screen"));
+
+            Assert.Equal(1, Count(run.Output, "Added 15 money. Full: 15"));
+            Assert.Contains("text MoneyText: 15$", run.Output);
+            Assert.DoesNotContain("Kefir", Screens(run)[0]);
+        }
+
+        [Fact]
+        public void DeadPlayerSpectatesLivingTeammateThenTheShipWhenNoneIsLeft()
+        {
+            var run = new HostRun().Run(Play("join Bob", "wait 0.1", IntoShredder, "wait 4", "screen",
+                "drop Bob", "wait 0.1", "press leftButton", "wait 0.1"));
+            string[] beforeAndAfterDrop = run.Output.Split(" disconnected");
+
+            Assert.Contains("charge 0,", beforeAndAfterDrop[0]);
+            Assert.DoesNotContain("Warp view Enabled", beforeAndAfterDrop[0]);
+            Assert.Contains("Warp view Enabled", beforeAndAfterDrop[1]);
+        }
+
+        [Fact]
+        public void ItemsAboardAndQuotaAreSavedAndRestoredAtStart()
+        {
+            var first = new HostRun().Run(Play(Fly, "hold e 0.6", "wait 15.2"));
+            var second = WithSave("ship_save.json", first.File("Saves/ship_save.json"));
+            File.Copy(Path.Combine(first.DataDir, "Saves/quota_save.json"), Path.Combine(second.DataDir, "Saves/quota_save.json"));
+            second.Run(Play("screen"));
+
+            Assert.Equal(7, Count(first.File("Saves/ship_save.json"), "\"Id\""));
+            Assert.Contains("remaining: 2 }", second.Output);
+            Assert.Equal(2, Count(second.Output, "text ScannerModelScreen:"));
+        }
+
+        [Fact]
+        public void WarpShowsInsideTheShipAndPlaysWithCameraShakeWhileFlyingAndLightReachesShaders()
+        {
+            var run = new HostRun().Run(Play("screen", "look Lever", "hold e 0.6", "wait 1", "screen", "wait 5", "hold e 0.6",
+                Outside, "screen", "hold s 1", "wait 7.5", "screen"));
+            string[] screens = Screens(run);
+
+            Assert.Contains("image WarpTunnel", screens[0]);
+            Assert.Contains("light direction (0.32, 0.77, -0.56, 0.00)", screens[0]);
+            Assert.DoesNotContain("effect WarpEffect", screens[0]);
+            Assert.Matches(@"shake PlayerCamera: amplitude [1-9]", screens[1]);
+            Assert.DoesNotContain("image WarpTunnel", screens[2]);
+            Assert.Contains("image WarpTunnel", screens[3]);
+            Assert.Contains("effect WarpEffect: playing", screens[3]);
+        }
+    }
+}
