@@ -52,6 +52,7 @@ namespace Game.Tests
             Assert.Contains("Cannot buy Printer right now.", afterDeposit.Split("bought for 2!")[1]);
             Assert.Contains("Item Battery bought for 1!", afterDeposit);
             Assert.Contains("[Audio] Printer plays Print", afterDeposit);
+            Assert.Contains("[Animator] PrinterDoor trigger ToOpen", afterDeposit);
             Assert.Single(afterDeposit.Split("no active Transform named Battery(Clone)").Skip(1));
             Assert.Contains("slot 1: Battery", afterDeposit.Split("== screen")[1]);
         }

@@ -111,7 +111,11 @@ namespace UnityEngine
 
         public int GetInteger(int id) => _integers.TryGetValue(id, out int value) ? value : 0;
 
-        public void SetTrigger(string name) => SetTrigger(StringToHash(name));
+        public void SetTrigger(string name)
+        {
+            System.Console.WriteLine($"[Animator] {this.name} trigger {name}");
+            SetTrigger(StringToHash(name));
+        }
 
         public void SetTrigger(int id) => _triggers.Add(id);
 
