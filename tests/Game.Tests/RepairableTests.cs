@@ -44,6 +44,15 @@ namespace Game.Tests
             string.Join(" ", Regex.Matches(part, @"FuseBoxAudio plays (FuseJingle\d|FuseLose|FuseWin)").Select(m => m.Groups[1].Value));
 
         [Fact]
+        public void ScannerAimedAtARepairableShowsItsReward()
+        {
+            string[] commands = Enter.Take(6).Concat(new[] { "look Scanner", "wait 0.1", "hold e 0.1" }).Concat(Enter.Skip(6))
+                .Concat(new[] { Aim(-1.5, 1.4, -3.85), "wait 0.1", "hold leftButton 2", "screen" }).ToArray();
+
+            Assert.Contains("text ScannerFppScreen: $50", new HostRun().Run(commands).Output);
+        }
+
+        [Fact]
         public void FourBatteriesShortOfTheChargeLoseAndEnoughRepairTheBoxOncePayingLockingItAndLightingTheRoom()
         {
             var (output, parts) = Run(Fill(-1.5, 0.6, 1, 1.4, 1.8).Concat(Fill(1.5, -1.8, -1.4, -1, -0.6)));
