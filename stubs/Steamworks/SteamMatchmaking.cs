@@ -7,7 +7,7 @@ namespace Steamworks
     /// <summary>
     /// Lobbies live in memory; results arrive as callbacks on the next frame. Not Steam's own API,
     /// for the example and tests: <see cref="CreateFriendLobby"/> (a friend's lobby, as the game
-    /// would have made it on the friend's machine) and <see cref="GetLobbyType"/>.
+    /// would have made it on the friend's machine).
     /// </summary>
     public static class SteamMatchmaking
     {
@@ -106,40 +106,6 @@ namespace Steamworks
             }
 
             return "";
-        }
-
-        public static int GetNumLobbyMembers(CSteamID steamIDLobby)
-        {
-            return _lobbies.TryGetValue(steamIDLobby, out var lobby) ? lobby.Members.Count : 0;
-        }
-
-        /// <summary>The member at the index (in order of joining), or id 0 when out of range.</summary>
-        public static CSteamID GetLobbyMemberByIndex(CSteamID steamIDLobby, int iMember)
-        {
-            if (_lobbies.TryGetValue(steamIDLobby, out var lobby) && iMember >= 0 && iMember < lobby.Members.Count)
-            {
-                return lobby.Members[iMember];
-            }
-
-            return new CSteamID(0);
-        }
-
-        /// <summary>The lobby's owner, or id 0 when the lobby is unknown.</summary>
-        public static CSteamID GetLobbyOwner(CSteamID steamIDLobby)
-        {
-            return _lobbies.TryGetValue(steamIDLobby, out var lobby) ? lobby.Owner : new CSteamID(0);
-        }
-
-        /// <summary>The lobby's maximum member count, or 0 when the lobby is unknown.</summary>
-        public static int GetLobbyMemberLimit(CSteamID steamIDLobby)
-        {
-            return _lobbies.TryGetValue(steamIDLobby, out var lobby) ? lobby.MaxMembers : 0;
-        }
-
-        /// <summary>Not Steam's API. The type the lobby was created with (unknown lobby: default).</summary>
-        public static ELobbyType GetLobbyType(CSteamID steamIDLobby)
-        {
-            return _lobbies.TryGetValue(steamIDLobby, out var lobby) ? lobby.Type : default;
         }
 
         /// <summary>

@@ -15,7 +15,6 @@ namespace UnityEngine
         [SerializeField] private AudioMixerGroup _outputAudioMixerGroup;
         [SerializeField] private bool _playOnAwake = true;
 
-        private readonly List<AudioClip> _playedClips = new List<AudioClip>();
         private bool _playing;
         private float _playStartTime;
 
@@ -58,9 +57,6 @@ namespace UnityEngine
         /// <summary>True from Play until Stop, disabling, or the clip's end in game time (never ends when looping).</summary>
         public bool isPlaying =>
             _playing && _clip != null && (_loop || Time.time < _playStartTime + _clip.length);
-
-        /// <summary>Not Unity's: every clip this source has played (Play and PlayOneShot), in order.</summary>
-        public IReadOnlyList<AudioClip> PlayedClips => _playedClips;
 
         public void Play()
         {
@@ -130,7 +126,6 @@ namespace UnityEngine
 
         private void Record(AudioClip clip, float volume, string kind)
         {
-            _playedClips.Add(clip);
             string level = volume == 1f ? "" : " at volume " + volume.ToString("0.##", CultureInfo.InvariantCulture);
             Console.WriteLine($"[Audio] {gameObject.name} plays {clip.name}{kind}{level}");
         }

@@ -71,9 +71,6 @@ namespace UnityEngine
 
     public static class Screen
     {
-        /// <summary>Not Unity's: where MoveMainWindowTo last put the window.</summary>
-        public static Vector2Int WindowPosition { get; private set; }
-
         public static void GetDisplayLayout(List<DisplayInfo> displays)
         {
             displays.Clear();
@@ -88,7 +85,6 @@ namespace UnityEngine
 
         public static AsyncOperation MoveMainWindowTo(ref DisplayInfo display, Vector2Int position)
         {
-            WindowPosition = position;
             var operation = new AsyncOperation();
             operation.Complete();
             return operation;

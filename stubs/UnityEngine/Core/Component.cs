@@ -88,19 +88,6 @@ namespace UnityEngine
 
             return default;
         }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            var result = new List<T>();
-
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                if (includeInactive || t.gameObject.activeInHierarchy)
-                    result.AddRange(t.GetComponents<T>());
-            }
-
-            return result.ToArray();
-        }
     }
 
     public partial class Behaviour : Component

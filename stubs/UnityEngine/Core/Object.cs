@@ -84,8 +84,6 @@ namespace UnityEngine
             Runtime.QueueDestroy(obj, Time.time + t);
         }
 
-        public static void DestroyImmediate(Object obj) => Runtime.DestroyNow(obj);
-
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;

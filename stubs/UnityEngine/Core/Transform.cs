@@ -207,9 +207,6 @@ namespace UnityEngine
             rotation = relativeTo == Space.Self ? rotation * delta : delta * rotation;
         }
 
-        public void Translate(Vector3 translation, Space relativeTo = Space.Self) =>
-            position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
-
         internal IEnumerable<Transform> SelfAndDescendants()
         {
             yield return this;
@@ -224,19 +221,5 @@ namespace UnityEngine
 
     public class RectTransform : Transform
     {
-        [SerializeField] private Vector2 m_AnchoredPosition;
-        [SerializeField] private Vector2 m_SizeDelta;
-
-        public Vector2 anchoredPosition
-        {
-            get => m_AnchoredPosition;
-            set => m_AnchoredPosition = value;
-        }
-
-        public Vector2 sizeDelta
-        {
-            get => m_SizeDelta;
-            set => m_SizeDelta = value;
-        }
     }
 }
