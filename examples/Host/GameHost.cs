@@ -70,6 +70,9 @@ namespace Host
                 case "drop":
                     NetworkServer.DisconnectRemote(Friend(words[1]).ToString());
                     break;
+                case "kick":
+                    SteamPlayer.Instance.CmdKickPlayer(Friend(words[1]).ToString());
+                    break;
                 case "invite":
                     CSteamID friend = Friend(words[1]);
                     SteamFriends.InviteLocalUser(friend, SteamMatchmaking.CreateFriendLobby(friend));
@@ -179,10 +182,20 @@ namespace Host
                     Console.WriteLine($"slot {i + 1}: {Scenes.ItemAssets.Database.Items.First(d => d.Id == slot.Id).name} "
                         + Encoding.UTF8.GetString(slot.State ?? Array.Empty<byte>()));
 
+            // The local player's animators and the controllers they play (the hands follow the held item).
+            if (NetworkClient.localPlayer != null)
+                foreach (Animator animator in NetworkClient.localPlayer.GetComponentsInChildren<Animator>(true).Where(a => a.runtimeAnimatorController != null))
+                    Console.WriteLine($"animator {animator.name}: {animator.runtimeAnimatorController.name}");
+
+            // Items in the world that hang on a networked object (gum stuck to it), and where they are.
+            foreach (Game.Infrastructure.Core.Interactions.World.WorldItem item in UnityEngine.Object.FindObjectsByType<Game.Infrastructure.Core.Interactions.World.WorldItem>(FindObjectsSortMode.None)
+                .Where(i => i.transform.parent != null && i.transform.parent.GetComponent<NetworkIdentity>() != null))
+                Console.WriteLine($"item {item.name} at {item.transform.position} on {item.transform.parent.name}");
+
             foreach (Transform t in UnityEngine.Object.FindObjectsByType<Transform>(FindObjectsSortMode.None))
             {
                 if (t.TryGetComponent(out TMP_Text text) && text.isActiveAndEnabled)
-                    Console.WriteLine($"text {t.name}: {text.text}");
+                    Console.WriteLine($"text {t.name}: {text.text}" + (text.color.a < 1f ? $" (alpha {text.color.a.ToString("F2", CultureInfo.InvariantCulture)})" : ""));
 
                 if (t.TryGetComponent(out Image image) && image.isActiveAndEnabled)
                     Console.WriteLine($"image {t.name}: fill {image.fillAmount.ToString("F2", CultureInfo.InvariantCulture)}"
@@ -234,6 +247,12 @@ namespace Host
                 + $"stamina {F(movement.GetComponent<PlayerStamina>().CurrentStamina.CurrentValue)}, charge {F(movement.GetComponent<PlayerCharge>().Charge)}, "
                 + (movement.GetComponent<CharacterController>().isGrounded ? "grounded" : "airborne")
                 + $", view (yaw {F(panTilt.PanAxis.Value)}, pitch {F(panTilt.TiltAxis.Value)}, fov {F(panTilt.GetComponent<CinemachineCamera>().Lens.FieldOfView)}), head {head}");
+
+            // The body's part of the view: head and body turns, the camera's bob offset and the holder's tilt.
+            Transform body = movement.transform.Find("Visuals/Body");
+            Vector3 headAngles = body.Find("Head").eulerAngles, bob = panTilt.transform.localPosition;
+            Console.WriteLine($"body: yaw {F(body.eulerAngles.y)}, head (yaw {F(headAngles.y)}, pitch {F(headAngles.x)}), "
+                + $"bob ({F(bob.x)}, {F(bob.y)}), tilt {F(panTilt.transform.parent.localEulerAngles.x)}");
         }
     }
 }

@@ -10,12 +10,6 @@ namespace MetaVoiceChat
         /// <summary>While true, captured frames are not sent.</summary>
         public ReactiveProperty<bool> isInputMuted { get; } = new ReactiveProperty<bool>(false);
 
-        /// <summary>
-        /// The sending hook (not part of the library's API): raised for every frame sent, with its
-        /// index, its timestamp in game seconds and its data (VcPcmCodec-encoded samples).
-        /// </summary>
-        public event Action<int, double, ArraySegment<byte>> FrameSent;
-
         internal void Send(int index, float[] samples)
         {
             var peak = 0f;
@@ -25,7 +19,6 @@ namespace MetaVoiceChat
             }
 
             Console.WriteLine($"[Voice] {gameObject.name} sends frame: level {peak.ToString("F2", System.Globalization.CultureInfo.InvariantCulture)}");
-            FrameSent?.Invoke(index, Time.time, new ArraySegment<byte>(VcPcmCodec.Encode(samples)));
         }
     }
 }

@@ -29,7 +29,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ChargeTextFollowsTheDrainAndHudHidesWhileSpectating()
+        public void ChargeTextFollowsTheDrainAndHudHidesAndVoiceGoesToSpectatorsWhileDead()
         {
             var run = new HostRun().Run(InGame("look Lever", "hold e 0.6", "wait 10", "screen",
                 "look Shredder", "hold w 2", "wait 0.1", "screen"));
@@ -42,6 +42,7 @@ namespace Game.Tests
             Assert.Contains("charge 0", screens[2]);
             Assert.DoesNotContain("text ChargeText", screens[2]);
             Assert.DoesNotContain("text MoneyText", screens[2]);
+            Assert.Contains("[Audio] Voice outputs to SpectatorVoiceChat\n[Audio] MainMixer transitions to Dead over 1s", run.Output);
         }
 
         [Fact]
@@ -78,6 +79,15 @@ namespace Game.Tests
             Assert.Contains("text PlayerListName: Player", run.Output);
             Assert.DoesNotContain("KickButton", run.Output);
             Assert.Contains("> set VolumeSlider 1: no active Transform named VolumeSlider", run.Output);
+        }
+
+        [Fact]
+        public void HostsKickOfAFriendSendsItTheReasonAndDropsItsConnection()
+        {
+            var run = new HostRun().Run(InGame("join Bob", "wait 0.2", "kick Bob", "wait 0.1", "drop Bob"));
+
+            Assert.Matches(@"\[Net\] to (\d+): GameConnectionRejectMessage \{""Reason"":""You were kicked by the host.""\}\s+\[Net\] \1 disconnected", run.Output);
+            Assert.Single(Regex.Matches(run.Output, @"\[Net\] \d+ disconnected"));
         }
     }
 }

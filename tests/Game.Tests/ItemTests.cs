@@ -53,14 +53,18 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void HeldScannerFollowsSlotAndScanShowsNon()
+        public void HeldScannerAndHandsFollowSlotAndScanShowsNon()
         {
             string output = Play("take Scanner", "press 2", "wait 0.1", "screen", "press 1", "aim 0 -30", "press leftButton",
                 "wait 0.5", "screen", "wait 0.6", "release leftButton", "screen");
             string[] screens = output.Split("== screen");
 
             Assert.DoesNotContain("ScannerFppScreen", screens[1]);
+            Assert.Contains("animator ClientHands: ClientHandsIdle", screens[1]);
+            Assert.Contains("animator VisualHands: VisualHandsIdle", screens[1]);
             Assert.Contains("text UseHint: Scan", screens[2]);
+            Assert.Contains("animator ClientHands: ScannerFppHands", screens[2]);
+            Assert.Contains("animator VisualHands: ScannerTppHands", screens[2]);
             Assert.Contains("image UseProgressFill: fill 0.50", screens[2]);
             Assert.Contains("text ScannerFppScreen: NON", screens[3]);
             Assert.Contains("slot 1: Scanner {\"LastScannedReward\":-1}", screens[3]);
@@ -138,14 +142,20 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ItemsFallInsideGravityZoneFloatOutsideAndGumSticks()
+        public void ItemsFallInsideGravityZoneFloatOutsideAndGumSticksToWhatItHitsAndFollowsIt()
         {
             string output = Play("take Battery", "aim 180 -70", "hold g 0.6", "wait 3", "take Scanner", "aim 180 -70", "hold g 1",
-                "wait 4", "take Gum", "aim Wall", "hold g 1", "wait 2");
+                "wait 4", "take Gum", "aim -45 45", "hold g 0.2", "wait 0.5", "screen", "look 180 0", "hold w 1", "screen");
+            string[] screens = output.Split("== screen");
 
             Assert.Contains("[Audio] Battery(Clone) plays impact", output);
             Assert.DoesNotContain("Scanner(Clone) plays", output);
             Assert.Single(Regex.Matches(output, @"Gum\(Clone\) plays stick"));
+            Assert.Contains("on SteamPlayer(Clone)", screens[1]);
+            float[] Moved(string pattern) => new[] { 1, 2 }.SelectMany(i => Regex.Match(screens[i], pattern).Groups[1].Value.Split(", "))
+                .Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).Chunk(3).Aggregate((a, b) => b.Zip(a, (x, y) => x - y).ToArray());
+            Assert.True(Moved(@"position \(([^)]*)\)")[2] < -1f);
+            Assert.Equal(Moved(@"position \(([^)]*)\)"), Moved(@"item Gum\(Clone\) at \(([^)]*)\)"), (a, b) => System.Math.Abs(a - b) < 0.02f);
         }
     }
 }

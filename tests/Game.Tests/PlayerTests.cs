@@ -121,14 +121,28 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void NameTagsShowOnlyOtherPlayersAndOnlyNearby()
+        public void NameTagsShowOnlyOtherPlayersOnlyNearbyAndFadeWithDistance()
         {
-            var run = Play("screen", Out, "hold w 5", "join Bob", "wait 0.2", "screen", "look 90 0", "hold w 3", "screen");
+            var run = Play("screen", Out, "hold w 5", "join Bob", "wait 0.2", "screen", "look 90 0", "hold w 3", "screen", "hold w 2", "screen");
             string[] screens = run.Output.Split("== screen");
+            float Alpha(string screen) => Number(Regex.Match(screen, @"text NameTag: .*\(alpha ([\d.]+)\)").Groups[1].Value);
 
             Assert.Equal(0, Count(screens[1], "text NameTag"));
             Assert.Equal(0, Count(screens[2], "text NameTag"));
             Assert.Equal(1, Count(screens[3], "text NameTag"));
+            Assert.InRange(Alpha(screens[3]), 0.01f, Alpha(screens[4]) - 0.1f);
+        }
+
+        [Fact]
+        public void HeadTurnsAloneWithinItsLimitThenTheBodyFollowsAndWalkingBobsTheCamera()
+        {
+            var run = Play("look 60 30", "wait 1", "screen", "look 120 0", "wait 1", "screen", "press w", "wait 0.3", "screen");
+            string[] body = Regex.Matches(run.Output, "body: .*").Select(m => m.Value).ToArray();
+
+            Assert.StartsWith("body: yaw 0, head (yaw 60, pitch 30", body[0]);
+            Assert.Matches(@"^body: yaw 1[1-3]\d", body[1]);
+            Assert.Contains("bob (0, 0)", body[1]);
+            Assert.DoesNotContain("bob (0, 0)", body[2]);
         }
 
         [Fact]

@@ -45,7 +45,12 @@ namespace UnityEngine
         public AudioMixerGroup outputAudioMixerGroup
         {
             get => _outputAudioMixerGroup;
-            set => _outputAudioMixerGroup = value;
+            set
+            {
+                if (value != _outputAudioMixerGroup)
+                    Console.WriteLine($"[Audio] {gameObject.name} outputs to {value?.name}");
+                _outputAudioMixerGroup = value;
+            }
         }
 
         public bool playOnAwake
