@@ -86,6 +86,9 @@ namespace Host
                 case "speak":
                     Speak(Number(words[1]));
                     break;
+                case "menu":
+                    RunContextMenu(words[1], string.Join(' ', words.Skip(2)));
+                    break;
                 case "screen":
                     Screen();
                     break;
@@ -138,6 +141,15 @@ namespace Host
             LocalPlayer().GetComponentInChildren<VcMicAudioInput>().Capture(samples);
         }
 
+        /// <summary>The editor's context menu: runs the object's component methods marked with that menu item.</summary>
+        private static void RunContextMenu(string name, string item)
+        {
+            foreach (Component component in Find<Transform>(name).GetComponents<Component>())
+                foreach (System.Reflection.MethodInfo method in component.GetType().GetMethods().Where(m => m.GetCustomAttributes(typeof(ContextMenu), true)
+                    .Any(a => ((ContextMenu)a).menuItem == item)))
+                    method.Invoke(component, null);
+        }
+
         private static void Click(string name)
         {
             var button = Find<Button>(name);
@@ -185,7 +197,9 @@ namespace Host
             // The local player's animators and the controllers they play (the hands follow the held item).
             if (NetworkClient.localPlayer != null)
                 foreach (Animator animator in NetworkClient.localPlayer.GetComponentsInChildren<Animator>(true).Where(a => a.runtimeAnimatorController != null))
-                    Console.WriteLine($"animator {animator.name}: {animator.runtimeAnimatorController.name}");
+                    Console.WriteLine($"animator {animator.name}: {animator.runtimeAnimatorController.name}" + (animator.name != "Body" ? ""
+                        : $" (Speed {animator.GetFloat("Speed").ToString("0.##", CultureInfo.InvariantCulture)}, IsGrounded {animator.GetBool("IsGrounded")}, "
+                            + $"IsCrouching {animator.GetBool("IsCrouching")}, emotion weight {animator.GetLayerWeight(1).ToString("0.##", CultureInfo.InvariantCulture)})"));
 
             // Items in the world that hang on a networked object (gum stuck to it), and where they are.
             foreach (Game.Infrastructure.Core.Interactions.World.WorldItem item in UnityEngine.Object.FindObjectsByType<Game.Infrastructure.Core.Interactions.World.WorldItem>(FindObjectsSortMode.None)
@@ -251,8 +265,9 @@ namespace Host
             // The body's part of the view: head and body turns, the camera's bob offset and the holder's tilt.
             Transform body = movement.transform.Find("Visuals/Body");
             Vector3 headAngles = body.Find("Head").eulerAngles, bob = panTilt.transform.localPosition;
+            Vector3 hands = panTilt.transform.parent.Find("ClientHands").eulerAngles;
             Console.WriteLine($"body: yaw {F(body.eulerAngles.y)}, head (yaw {F(headAngles.y)}, pitch {F(headAngles.x)}), "
-                + $"bob ({F(bob.x)}, {F(bob.y)}), tilt {F(panTilt.transform.parent.localEulerAngles.x)}");
+                + $"bob ({F(bob.x)}, {F(bob.y)}), tilt {F(panTilt.transform.parent.localEulerAngles.x)}, hands (yaw {F(hands.y)}, pitch {F(hands.x)})");
         }
     }
 }

@@ -89,7 +89,10 @@ namespace UnityEngine
     {
         public ContextMenu(string name)
         {
+            menuItem = name;
         }
+
+        public string menuItem { get; }
     }
 
     public interface ISerializationCallbackReceiver

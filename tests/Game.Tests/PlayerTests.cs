@@ -92,6 +92,7 @@ namespace Game.Tests
             string[] player = Player(run);
 
             Assert.StartsWith("player: CrouchState", player[0]);
+            Assert.Contains("IsCrouching True", run.Output.Split("== screen")[1]);
             Assert.True(Position(player[0])[2] < -9.5f);
             Assert.StartsWith("player: WalkingState", player[1]);
         }
@@ -134,15 +135,27 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void HeadTurnsAloneWithinItsLimitThenTheBodyFollowsAndWalkingBobsTheCamera()
+        public void HeadTurnsAloneWithinItsLimitThenTheBodyFollowsHandsSpringAfterTheViewAndWalkingBobsTheCamera()
         {
-            var run = Play("look 60 30", "wait 1", "screen", "look 120 0", "wait 1", "screen", "press w", "wait 0.3", "screen");
+            var run = Play("look 60 30", "wait 0.04", "screen", "wait 1", "screen", "look 120 0", "wait 1", "screen", "press w", "wait 0.3", "screen");
             string[] body = Regex.Matches(run.Output, "body: .*").Select(m => m.Value).ToArray();
 
-            Assert.StartsWith("body: yaw 0, head (yaw 60, pitch 30", body[0]);
-            Assert.Matches(@"^body: yaw 1[1-3]\d", body[1]);
-            Assert.Contains("bob (0, 0)", body[1]);
-            Assert.DoesNotContain("bob (0, 0)", body[2]);
+            Assert.Matches(@"hands \(yaw \d\.", body[0]);
+            Assert.StartsWith("body: yaw 0, head (yaw 60, pitch 30", body[1]);
+            Assert.Matches(@"hands \(yaw (60|59\.9\d)", body[1]);
+            Assert.Matches(@"^body: yaw 1[1-3]\d", body[2]);
+            Assert.Contains("bob (0, 0)", body[2]);
+            Assert.DoesNotContain("bob (0, 0)", body[3]);
+            Assert.Contains("animator Body: PlayerAnimator (Speed 4, IsGrounded True, IsCrouching False", run.Output.Split("== screen")[4]);
+        }
+
+        [Fact]
+        public void EmotionBlendsInHoldsAndBlendsOut()
+        {
+            var run = Play("menu SteamPlayer(Clone) Play Angry", "wait 0.1", "screen", "wait 1", "screen", "wait 4", "screen");
+            string[] weights = Regex.Matches(run.Output, @"emotion weight ([\d.]+)").Select(m => m.Groups[1].Value).ToArray();
+
+            Assert.Equal(new[] { "0.6", "1", "0" }, weights);
         }
 
         [Fact]
