@@ -34,7 +34,6 @@ namespace Mirror
     public class ClientRpcAttribute : Attribute
     {
         public int channel = 0;
-        public bool includeOwner = true;
     }
 
     [AttributeUsage(AttributeTargets.Method)]

@@ -24,7 +24,6 @@ namespace Mirror
         public string onlineScene = "";
         public GameObject playerPrefab;
         public bool autoCreatePlayer = true;
-        public List<GameObject> spawnPrefabs = new List<GameObject>();
         public int maxConnections = 4;
         public string networkAddress = "localhost";
 
@@ -119,13 +118,6 @@ namespace Mirror
             NetworkClient.active = true;
             System.Console.WriteLine($"[Net] client connecting to {networkAddress}");
             OnStartClient();
-        }
-
-        public virtual void StopHost()
-        {
-            OnStopHost();
-            StopClient();
-            StopServer();
         }
 
         public virtual void StopClient()
@@ -309,10 +301,6 @@ namespace Mirror
         }
 
         public virtual void OnStartHost()
-        {
-        }
-
-        public virtual void OnStopHost()
         {
         }
 

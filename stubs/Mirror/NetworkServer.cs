@@ -398,7 +398,6 @@ namespace Mirror
             }
         }
 
-
         // ---- simulated friends (not Mirror's) ----
 
         /// <summary>Not Mirror's: a friend connects from the given address (its SteamID string). Null when refused.</summary>

@@ -36,17 +36,6 @@ namespace TMPro
 
         public UnityEvent<int> onValueChanged { get; set; } = new UnityEvent<int>();
 
-        /// <summary>The label that shows the chosen option's text.</summary>
-        public TMP_Text captionText
-        {
-            get => _captionText;
-            set
-            {
-                _captionText = value;
-                RefreshShownValue();
-            }
-        }
-
         public List<OptionData> options
         {
             get => _options;

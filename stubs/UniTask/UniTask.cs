@@ -16,8 +16,6 @@ namespace Cysharp.Threading.Tasks
             _completion = completion;
         }
 
-        public static UniTask CompletedTask => default;
-
         /// <summary>Completes at the first Update pass at least the given time later in game time.</summary>
         public static UniTask Delay(int millisecondsDelay, bool ignoreTimeScale = false,
             PlayerLoopTiming delayTiming = PlayerLoopTiming.Update, CancellationToken cancellationToken = default)

@@ -1,4 +1,4 @@
-// Stand-in for Unity's AudioClip: a named length of samples, silent unless given data.
+// Stand-in for Unity's AudioClip: a named length of samples (no data).
 using System;
 
 namespace UnityEngine
@@ -6,9 +6,7 @@ namespace UnityEngine
     public sealed class AudioClip : Object
     {
         private int _lengthSamples;
-        private int _channels;
         private int _frequency;
-        private float[] _data;
 
         private AudioClip()
         {
@@ -28,35 +26,8 @@ namespace UnityEngine
             {
                 name = name,
                 _lengthSamples = lengthSamples,
-                _channels = channels,
                 _frequency = frequency
             };
-        }
-
-        /// <summary>Writes interleaved samples from offsetSamples on, wrapping at the clip's end.</summary>
-        public bool SetData(float[] data, int offsetSamples)
-        {
-            _data ??= new float[_lengthSamples * _channels];
-
-            for (int i = 0; i < data.Length; i++)
-            {
-                _data[((offsetSamples * _channels) + i) % _data.Length] = data[i];
-            }
-
-            return true;
-        }
-
-        internal int Frequency => _frequency;
-
-        /// <summary>The sample of one channel at a frame, wrapping at the clip's end; 0 without data.</summary>
-        internal float SampleAt(int frame, int channel)
-        {
-            if (_data == null || frame < 0 || channel < 0 || channel >= _channels)
-            {
-                return 0f;
-            }
-
-            return _data[((frame % _lengthSamples) * _channels) + channel];
         }
     }
 }

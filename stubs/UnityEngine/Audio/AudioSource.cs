@@ -97,26 +97,8 @@ namespace UnityEngine
             _playing = false;
         }
 
-        /// <summary>
-        /// The last samples.Length samples of the played clip up to now, scaled by volume; one-shots
-        /// are not mixed in, and a clip without data (see AudioClip.SetData) is silence.
-        /// </summary>
-        public void GetOutputData(float[] samples, int channel)
-        {
-            Array.Clear(samples);
-
-            if (!isPlaying)
-            {
-                return;
-            }
-
-            int framesPlayed = (int)((Time.time - _playStartTime) * _clip.Frequency);
-
-            for (int i = 0; i < samples.Length; i++)
-            {
-                samples[i] = _clip.SampleAt(framesPlayed - samples.Length + i, channel) * _volume;
-            }
-        }
+        /// <summary>No clip or voice data reaches the stand-in, so the output is silence.</summary>
+        public void GetOutputData(float[] samples, int channel) => Array.Clear(samples);
 
         private bool CanPlay(AudioClip clip)
         {

@@ -135,8 +135,6 @@ namespace UnityEngine
 
         public void StopCoroutine(IEnumerator routine) => Coroutines.Stop(this, routine);
 
-        public void StopAllCoroutines() => Coroutines.StopAll(this);
-
         public void Invoke(string methodName, float time) =>
             Coroutines.Start(this, InvokeLater(methodName, time));
 

@@ -33,8 +33,6 @@ namespace UnityEngine
             }
         }
 
-        public int GetInstanceID() => _id;
-
         public override string ToString() => $"{name} ({GetType().Name})";
 
         public override bool Equals(object other) => other is Object o ? this == o : other == null && IsDestroyed;
@@ -103,10 +101,6 @@ namespace UnityEngine
         public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object => Find<T>(includeInactive).ToArray();
 
         public static T FindObjectOfType<T>() where T : Object => Find<T>(false).FirstOrDefault();
-
-        public static T FindFirstObjectByType<T>() where T : Object => Find<T>(false).FirstOrDefault();
-
-        public static T FindAnyObjectByType<T>() where T : Object => Find<T>(false).FirstOrDefault();
 
         private static IEnumerable<T> Find<T>(bool includeInactive) where T : Object
         {

@@ -14,8 +14,6 @@ namespace UnityEngine
 
         public float progress => isDone ? 1f : 0f;
 
-        public bool allowSceneActivation { get; set; } = true;
-
         public event Action<AsyncOperation> completed
         {
             add
@@ -95,8 +93,6 @@ namespace UnityEngine.SceneManagement
 
         public bool IsValid() => Data != null;
 
-        public GameObject[] GetRootGameObjects() => Data?.Roots.ToArray() ?? Array.Empty<GameObject>();
-
         internal LocalPhysicsMode PhysicsMode => Data?.PhysicsMode ?? LocalPhysicsMode.None;
 
         public bool Equals(Scene other) => Data == other.Data;
@@ -131,15 +127,6 @@ namespace UnityEngine.SceneManagement
         public static void RegisterScene(string name, Action builder) => _builders[name] = builder;
 
         public static Scene GetActiveScene() => new Scene(_active);
-
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!scene.isLoaded)
-                return false;
-
-            _active = scene.Data;
-            return true;
-        }
 
         public static Scene GetSceneAt(int index) => new Scene(_loaded[index]);
 

@@ -43,10 +43,6 @@ namespace UnityEngine
 
         public Transform root => _parent == null ? this : _parent.root;
 
-        public int childCount => Children.Count;
-
-        public Transform GetChild(int index) => Children[index];
-
         public IEnumerator GetEnumerator() => Children.ToArray().GetEnumerator();
 
         public void SetParent(Transform newParent) => SetParent(newParent, true);
@@ -92,12 +88,6 @@ namespace UnityEngine
         {
             this.position = position;
             this.rotation = rotation;
-        }
-
-        public void SetLocalPositionAndRotation(Vector3 localPosition, Quaternion localRotation)
-        {
-            _localPosition = localPosition;
-            _localRotation = localRotation;
         }
 
         public Vector3 localPosition
@@ -166,8 +156,6 @@ namespace UnityEngine
             Vector3 scale = lossyScale;
             return new Vector3(local.x / scale.x, local.y / scale.y, local.z / scale.z);
         }
-
-        public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
 
         public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
 

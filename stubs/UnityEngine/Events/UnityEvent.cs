@@ -15,8 +15,6 @@ namespace UnityEngine.Events
 
         public void RemoveListener(UnityAction call) => _listeners.RemoveAll(l => l == call);
 
-        public void RemoveAllListeners() => _listeners.Clear();
-
         public void Invoke()
         {
             // A copy, so listeners may add or remove listeners while being called.
@@ -34,8 +32,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call) => _listeners.Add(call);
 
         public void RemoveListener(UnityAction<T0> call) => _listeners.RemoveAll(l => l == call);
-
-        public void RemoveAllListeners() => _listeners.Clear();
 
         public void Invoke(T0 arg0)
         {

@@ -105,8 +105,6 @@ namespace UnityEngine
                 Mathf.Clamp(point.z, lo.z, hi.z));
         }
 
-        public float SqrDistance(Vector3 point) => (ClosestPoint(point) - point).sqrMagnitude;
-
         public static bool operator ==(Bounds lhs, Bounds rhs) => lhs._center == rhs._center && lhs._extents == rhs._extents;
         public static bool operator !=(Bounds lhs, Bounds rhs) => !(lhs == rhs);
 

@@ -101,19 +101,6 @@ namespace UnityEngine
             }
         }
 
-        public Vector4 GetColumn(int index) => new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]);
-        public Vector4 GetRow(int index) => new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]);
-
-        public void SetColumn(int index, Vector4 column)
-        {
-            this[0, index] = column.x;
-            this[1, index] = column.y;
-            this[2, index] = column.z;
-            this[3, index] = column.w;
-        }
-
-        public Vector3 GetPosition() => new Vector3(m03, m13, m23);
-
         public Quaternion rotation => Quaternion.FromMatrix(this);
 
         public Vector3 lossyScale => new Vector3(
@@ -134,34 +121,7 @@ namespace UnityEngine
                 new Vector4(pos.x, pos.y, pos.z, 1f));
         }
 
-        public static Matrix4x4 Translate(Vector3 vector) => TRS(vector, Quaternion.identity, Vector3.one);
-        public static Matrix4x4 Rotate(Quaternion q) => TRS(Vector3.zero, q, Vector3.one);
         public static Matrix4x4 Scale(Vector3 vector) => TRS(Vector3.zero, Quaternion.identity, vector);
-
-        public Matrix4x4 transpose
-        {
-            get
-            {
-                var result = new Matrix4x4();
-                for (var r = 0; r < 4; r++)
-                {
-                    for (var c = 0; c < 4; c++)
-                    {
-                        result[r, c] = this[c, r];
-                    }
-                }
-                return result;
-            }
-        }
-
-        public float determinant
-        {
-            get
-            {
-                Cofactors(out var cof);
-                return (float)(m00 * cof[0] + m01 * cof[4] + m02 * cof[8] + m03 * cof[12]);
-            }
-        }
 
         // The zero matrix when this one cannot be inverted.
         public Matrix4x4 inverse
@@ -211,33 +171,10 @@ namespace UnityEngine
         }
 
         // Full projective transform, divided by w.
-        public Vector3 MultiplyPoint(Vector3 point)
-        {
-            var x = m00 * point.x + m01 * point.y + m02 * point.z + m03;
-            var y = m10 * point.x + m11 * point.y + m12 * point.z + m13;
-            var z = m20 * point.x + m21 * point.y + m22 * point.z + m23;
-            var w = m30 * point.x + m31 * point.y + m32 * point.z + m33;
-            w = 1f / w;
-            return new Vector3(x * w, y * w, z * w);
-        }
 
         // Affine transform: the bottom row is taken to be 0, 0, 0, 1.
-        public Vector3 MultiplyPoint3x4(Vector3 point)
-        {
-            return new Vector3(
-                m00 * point.x + m01 * point.y + m02 * point.z + m03,
-                m10 * point.x + m11 * point.y + m12 * point.z + m13,
-                m20 * point.x + m21 * point.y + m22 * point.z + m23);
-        }
 
         // Direction transform: no translation.
-        public Vector3 MultiplyVector(Vector3 vector)
-        {
-            return new Vector3(
-                m00 * vector.x + m01 * vector.y + m02 * vector.z,
-                m10 * vector.x + m11 * vector.y + m12 * vector.z,
-                m20 * vector.x + m21 * vector.y + m22 * vector.z);
-        }
 
         public static Matrix4x4 operator *(Matrix4x4 lhs, Matrix4x4 rhs)
         {

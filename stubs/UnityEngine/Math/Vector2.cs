@@ -90,16 +90,6 @@ namespace UnityEngine
             return current + diff / (float)Math.Sqrt(sqDist) * maxDistanceDelta;
         }
 
-        public static Vector2 ClampMagnitude(Vector2 vector, float maxLength)
-        {
-            var sqr = vector.sqrMagnitude;
-            if (sqr > maxLength * maxLength)
-            {
-                return vector / (float)Math.Sqrt(sqr) * maxLength;
-            }
-            return vector;
-        }
-
         // Unsigned angle in degrees, 0..180.
         public static float Angle(Vector2 from, Vector2 to)
         {

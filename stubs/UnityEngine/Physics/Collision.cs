@@ -39,8 +39,6 @@ namespace UnityEngine
 
         public Vector3 relativeVelocity { get; }
 
-        public int contactCount => _contacts.Length;
-
         public ContactPoint[] contacts => (ContactPoint[])_contacts.Clone();
 
         public ContactPoint GetContact(int index) => _contacts[index];

@@ -46,12 +46,6 @@ namespace UnityEngine
             set => _angularVelocity = value;
         }
 
-        public float mass
-        {
-            get => m_Mass;
-            set => m_Mass = Mathf.Max(value, 1e-7f);
-        }
-
         public bool useGravity
         {
             get => m_UseGravity;

@@ -103,14 +103,6 @@ namespace UnityEngine
 
         public bool GetBool(int id) => _bools.TryGetValue(id, out bool value) && value;
 
-        public void SetInteger(string name, int value) => SetInteger(StringToHash(name), value);
-
-        public void SetInteger(int id, int value) => _integers[id] = value;
-
-        public int GetInteger(string name) => GetInteger(StringToHash(name));
-
-        public int GetInteger(int id) => _integers.TryGetValue(id, out int value) ? value : 0;
-
         public void SetTrigger(string name)
         {
             System.Console.WriteLine($"[Animator] {this.name} trigger {name}");
@@ -118,10 +110,6 @@ namespace UnityEngine
         }
 
         public void SetTrigger(int id) => _triggers.Add(id);
-
-        public void ResetTrigger(string name) => ResetTrigger(StringToHash(name));
-
-        public void ResetTrigger(int id) => _triggers.Remove(id);
 
         /// <summary>Base layer weighs 1, other layers 0, until set.</summary>
         public float GetLayerWeight(int layerIndex) =>
@@ -144,14 +132,5 @@ namespace UnityEngine
         public void Update(float deltaTime)
         {
         }
-
-        /// <summary>Not Unity's: whether the trigger was set and not reset since (read-back for tests).</summary>
-        public bool IsTriggerSet(string name) => IsTriggerSet(StringToHash(name));
-
-        /// <summary>Not Unity's: see IsTriggerSet(string).</summary>
-        public bool IsTriggerSet(int id) => _triggers.Contains(id);
-
-        /// <summary>Not Unity's: hash of the state last played or cross-faded on the layer, 0 if none (read-back for tests).</summary>
-        public int PlayedState(int layer = 0) => _playedStates.TryGetValue(layer, out int hash) ? hash : 0;
     }
 }

@@ -1,18 +1,10 @@
-// Stand-in for Unity's Camera: field of view and the main camera lookup.
+// Stand-in for Unity's Camera: the main camera lookup.
 using System.Linq;
 
 namespace UnityEngine
 {
     public sealed class Camera : Behaviour
     {
-        [SerializeField] private float _fieldOfView = 60f;
-
-        public float fieldOfView
-        {
-            get => _fieldOfView;
-            set => _fieldOfView = value;
-        }
-
         /// <summary>
         /// The first enabled camera on an active object tagged MainCamera; failing that, the first
         /// enabled camera on an active object; null when there is none.

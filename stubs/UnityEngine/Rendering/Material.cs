@@ -49,9 +49,5 @@ namespace UnityEngine
         public void SetVector(string name, Vector4 value) => SetVector(Shader.PropertyToID(name), value);
 
         public void SetVector(int nameID, Vector4 value) => _properties.SetVector(nameID, value);
-
-        public Vector4 GetVector(string name) => GetVector(Shader.PropertyToID(name));
-
-        public Vector4 GetVector(int nameID) => _properties.GetVector(nameID);
     }
 }

@@ -5,8 +5,6 @@ namespace UnityEngine
     {
         internal readonly ShaderProperties Properties = new ShaderProperties();
 
-        public bool isEmpty => Properties.IsEmpty;
-
         public void Clear() => Properties.Clear();
 
         public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
@@ -28,9 +26,5 @@ namespace UnityEngine
         public void SetVector(string name, Vector4 value) => SetVector(Shader.PropertyToID(name), value);
 
         public void SetVector(int nameID, Vector4 value) => Properties.SetVector(nameID, value);
-
-        public Vector4 GetVector(string name) => GetVector(Shader.PropertyToID(name));
-
-        public Vector4 GetVector(int nameID) => Properties.GetVector(nameID);
     }
 }

@@ -7,7 +7,6 @@ namespace UnityEngine
     {
         private static readonly Dictionary<string, Shader> _shaders = new Dictionary<string, Shader>();
         private static readonly Dictionary<int, Vector4> _globalVectors = new Dictionary<int, Vector4>();
-        private static readonly Dictionary<int, float> _globalFloats = new Dictionary<int, float>();
 
         private Shader()
         {
@@ -34,21 +33,5 @@ namespace UnityEngine
         public static Vector4 GetGlobalVector(string name) => GetGlobalVector(PropertyToID(name));
 
         public static Vector4 GetGlobalVector(int nameID) => _globalVectors.TryGetValue(nameID, out Vector4 value) ? value : Vector4.zero;
-
-        public static void SetGlobalColor(string name, Color value) => SetGlobalVector(PropertyToID(name), value);
-
-        public static void SetGlobalColor(int nameID, Color value) => SetGlobalVector(nameID, value);
-
-        public static Color GetGlobalColor(string name) => GetGlobalVector(PropertyToID(name));
-
-        public static Color GetGlobalColor(int nameID) => GetGlobalVector(nameID);
-
-        public static void SetGlobalFloat(string name, float value) => SetGlobalFloat(PropertyToID(name), value);
-
-        public static void SetGlobalFloat(int nameID, float value) => _globalFloats[nameID] = value;
-
-        public static float GetGlobalFloat(string name) => GetGlobalFloat(PropertyToID(name));
-
-        public static float GetGlobalFloat(int nameID) => _globalFloats.TryGetValue(nameID, out float value) ? value : 0f;
     }
 }

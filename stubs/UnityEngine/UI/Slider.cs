@@ -32,16 +32,6 @@ namespace UnityEngine.UI
             }
         }
 
-        public bool wholeNumbers
-        {
-            get => _wholeNumbers;
-            set
-            {
-                _wholeNumbers = value;
-                Set(_value);
-            }
-        }
-
         public float value
         {
             get => _value;

@@ -10,9 +10,6 @@ namespace MetaVoiceChat.Input.Mic
 
         private int _frameIndex;
 
-        /// <summary>The microphone recorded from; null or empty is the default one.</summary>
-        public string SelectedDevice => _selectedDevice;
-
         public void SetSelectedDevice(string device)
         {
             _selectedDevice = device;
