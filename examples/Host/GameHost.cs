@@ -209,11 +209,11 @@ namespace Host
             foreach (Transform t in UnityEngine.Object.FindObjectsByType<Transform>(FindObjectsSortMode.None))
             {
                 if (t.TryGetComponent(out TMP_Text text) && text.isActiveAndEnabled)
-                    Console.WriteLine($"text {t.name}: {text.text}" + (text.color.a < 1f ? $" (alpha {text.color.a.ToString("F2", CultureInfo.InvariantCulture)})" : ""));
+                    Console.WriteLine($"text {t.name}: {text.text}" + Alpha(t, text.color.a));
 
                 if (t.TryGetComponent(out Image image) && image.isActiveAndEnabled)
                     Console.WriteLine($"image {t.name}: fill {image.fillAmount.ToString("F2", CultureInfo.InvariantCulture)}"
-                        + (string.IsNullOrEmpty(image.sprite?.name) ? "" : " " + image.sprite.name));
+                        + (string.IsNullOrEmpty(image.sprite?.name) ? "" : " " + image.sprite.name) + Alpha(t, image.color.a));
 
                 if (t.TryGetComponent(out Toggle toggle) && toggle.isActiveAndEnabled)
                     Console.WriteLine($"toggle {t.name}: " + (toggle.isOn ? "on" : "off"));
@@ -248,6 +248,16 @@ namespace Host
 
             if (Shader.GetGlobalVector("_LightDirectionVec") != Vector4.zero)
                 Console.WriteLine($"light direction {Shader.GetGlobalVector("_LightDirectionVec")}");
+        }
+
+        /// <summary>" (alpha A)" for a graphic faded by its colour or the canvas groups above it; empty when opaque.</summary>
+        private static string Alpha(Transform graphic, float alpha)
+        {
+            for (Transform t = graphic; t != null; t = t.parent)
+                if (t.TryGetComponent(out CanvasGroup group))
+                    alpha *= group.alpha;
+
+            return alpha < 1f ? $" (alpha {alpha.ToString("F2", CultureInfo.InvariantCulture)})" : "";
         }
 
         /// <summary>The local player's state: movement state, position, stamina, charge, ground, view and head.</summary>

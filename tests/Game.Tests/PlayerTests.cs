@@ -58,15 +58,16 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void RunningDrainsStaminaWhichRefillsAfterAPause()
+        public void RunningDrainsStaminaWhichRefillsAfterAPauseAndTheBarFadesWhenFull()
         {
-            var run = Play(Out, "press leftShift", "hold w 2", "screen", "release leftShift", "wait 0.5", "screen", "wait 2.5", "screen");
+            var run = Play(Out, "press leftShift", "hold w 2", "screen", "release leftShift", "wait 0.5", "screen", "wait 2.5", "screen", "wait 2", "screen");
             string[] player = Player(run);
 
             Assert.Matches(@"\[Audio\] (Left|Right)Foot plays FootstepRun\d", run.Output);
             Assert.StartsWith("player: RunningState", player[0]);
             Assert.InRange(Stamina(player[0]), 45f, 55f);
-            Assert.Matches(@"image StaminaFill: fill 0\.[45]\d", run.Output);
+            Assert.Matches(@"image StaminaFill: fill 0\.[45]\d \(alpha 0\.99\)", run.Output);
+            Assert.Matches(@"image StaminaFill: fill 1\.00 \(alpha 0\.0\d\)", run.Output.Split("== screen")[4]);
             Assert.Equal(Stamina(player[0]), Stamina(player[1]));
             Assert.Equal(Stamina(player[1]) + 30f, Stamina(player[2]), 0.5f);
         }

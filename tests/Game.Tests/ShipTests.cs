@@ -61,7 +61,7 @@ namespace Game.Tests
                 "wait 9.5", "screen", "wait 5.2", "screen"));
             string[] screens = Screens(run);
 
-            Assert.Matches("text AttentionText: [78]\n", screens[0]);
+            Assert.Matches(@"text AttentionText: [78]( \(alpha [\d.]+\))?\n", screens[0]);
             Assert.Contains("[Ship]: Player out the ship", run.Output);
             Assert.Contains("charge 0,", screens[1]);
             Assert.DoesNotContain("text ChargeText", screens[1]);
