@@ -237,7 +237,16 @@ namespace Host
 
                 if (colour != default)
                     Console.WriteLine($"colour {mesh.name}: {colour}");
+
+                // A skin's colour is the swatch its texture offset picks.
+                if (block.GetVector("_BaseMap_ST") != Vector4.zero)
+                    Console.WriteLine($"swatch {mesh.name}: {block.GetVector("_BaseMap_ST")}");
             }
+
+            // What the spectator camera follows.
+            foreach (CinemachineCamera camera in UnityEngine.Object.FindObjectsByType<CinemachineCamera>(FindObjectsSortMode.None).Where(c => c.Target.TrackingTarget != null))
+                Console.WriteLine($"camera {camera.name} follows {camera.Target.TrackingTarget.name}"
+                    + (camera.Target.TrackingTarget.TryGetComponent(out NetworkIdentity identity) ? $" (netId {identity.netId})" : ""));
 
             // The ship's views: warp effects playing, camera shake, the light direction given to shaders.
             foreach (UnityEngine.VFX.VisualEffect effect in UnityEngine.Object.FindObjectsByType<UnityEngine.VFX.VisualEffect>(FindObjectsSortMode.None).Where(e => e.IsPlaying))

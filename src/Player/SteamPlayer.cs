@@ -1,5 +1,6 @@
 using System;
 using Cysharp.Threading.Tasks;
+using Game.Infrastructure.Core.Input;
 using Game.Infrastructure.Core.Player.Camera;
 using Game.Infrastructure.Core.Player.Charge;
 using Game.Infrastructure.Core.Player.Movement;
@@ -73,6 +74,9 @@ namespace Game.Infrastructure.Core.Player
         public override void OnStartLocalPlayer()
         {
             Instance = this;
+            // A lose panel or a pause left in the last game keeps input in UI mode; play starts in
+            // gameplay mode.
+            ServiceLocator.G.Get<IInputSystem>().SwitchToGameplay();
             var steamId = global::Steamworks.SteamUser.GetSteamID().ToString();
             CmdAddPlayer(steamId);
             CmdSetSteamId(steamId);

@@ -29,7 +29,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ChargeTextFollowsTheDrainAndHudHidesAndVoiceGoesToSpectatorsWhileDead()
+        public void ChargeTextFollowsTheDrainAndAtZeroHudHidesFootstepsStopAndVoiceGoesToSpectators()
         {
             var run = new HostRun().Run(InGame("look Lever", "hold e 0.6", "wait 10", "screen",
                 "look Shredder", "hold w 2", "wait 0.1", "screen"));
@@ -43,6 +43,7 @@ namespace Game.Tests
             Assert.DoesNotContain("text ChargeText", screens[2]);
             Assert.DoesNotContain("text MoneyText", screens[2]);
             Assert.Contains("[Audio] Voice outputs to SpectatorVoiceChat\n[Audio] MainMixer transitions to Dead over 1s", run.Output);
+            Assert.DoesNotContain("Foot plays", run.Output.Split("SpectatorVoiceChat")[1]);
         }
 
         [Fact]

@@ -112,7 +112,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void BatteryOnPedestalChargesWhileWheelTurnsUntilDismount()
+        public void BatteryOnPedestalChargesWhileWheelTurnsUntilJumpDismountsWithoutAJump()
         {
             string output = Play("take Battery", "aim Wall", "hold g 1", "wait 1.5", "take Battery(Clone)", "aim ChargingPedestal",
                 "screen", "hold leftButton 1.1", "aim ChargingWheel", "hold e 1.1", "aim ChargingWheel", "screen", "hold w 0.4",
@@ -121,6 +121,7 @@ namespace Game.Tests
 
             Assert.Contains("text UseHint: Insert battery", screens[1]);
             Assert.Contains("player: WheelMovementState", screens[2]);
+            Assert.DoesNotContain("Entering JumpingState", output);
             Assert.Contains("text InteractionHint: Occupied", screens[2]);
             Assert.DoesNotContain("slot 1", screens[2]);
             Assert.Equal(20, Regex.Matches(output, @"\[ChargingPedestal\]: Added charge 0\.7").Count);

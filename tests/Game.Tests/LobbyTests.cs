@@ -93,10 +93,12 @@ namespace Game.Tests
         [Fact]
         public void SkinChoicesStepWithinBoundsAndAreSavedAndLoaded()
         {
-            var first = new HostRun().Run("click HostButton", "wait 0.1", "click HeadPrev", "click HeadNext", "click HeadNext",
-                "click HeadNext", "click HeadNext", "click BodyColorNext", "click QuitGameButton", "wait 0.1");
+            var first = new HostRun().Run("click HostButton", "wait 0.1", "click HeadColorNext", "click HeadPrev", "click HeadNext", "click HeadNext",
+                "click HeadNext", "click HeadNext", "click BodyColorNext", "screen", "click QuitGameButton", "wait 0.1");
 
-            Assert.Equal("{\"Head\":2,\"HeadColor\":0,\"BodyColorMain\":1}", first.File("Saves/skin_save.json"));
+            Assert.Equal("{\"Head\":2,\"HeadColor\":1,\"BodyColorMain\":1}", first.File("Saves/skin_save.json"));
+            Assert.Contains("swatch HeadMesh2: (1.00, 1.00, 0.25, 0.25)", first.Output);
+            Assert.Contains("swatch BodyMesh: (1.00, 1.00, 0.25, 0.25)", first.Output);
 
             var second = new HostRun();
             Directory.CreateDirectory(Path.Combine(second.DataDir, "Saves"));

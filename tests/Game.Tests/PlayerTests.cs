@@ -86,6 +86,17 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void StandingUpFromACrouchWhileSprintingStartsNoRunWithoutTheStaminaToStartOne()
+        {
+            string[] jump = { "press space", "release space", "wait 0.7" };
+            var run = Play(jump, jump, jump, jump, jump, jump, "look Entrance", "press leftShift", "press w", "press leftCtrl", "wait 0.1",
+                "release leftCtrl", "wait 0.1", "screen");
+
+            Assert.StartsWith("player: WalkingState", Player(run)[0]);
+            Assert.Contains("stamina 1", Player(run)[0]);
+        }
+
+        [Fact]
         public void CrouchingStaysDownUnderTheLowCeilingAndStandsOutsideIt()
         {
             var run = Play("look Entrance", "hold w 2", "look LowCeiling", "press leftCtrl", "hold w 2", "release leftCtrl", "wait 0.5", "screen",

@@ -86,11 +86,11 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void OverdueQuotaShowsNoticeKillsEveryoneClearsSavesAndShowsLosePanel()
+        public void OverdueQuotaShowsNoticeKillsEveryoneClearsSavesAndShowsLosePanelWhoseRetryReloadsAPlayableGame()
         {
             var run = WithSave("quota_save.json", "{\"_quotaNumber\":0,\"_remainingDays\":1}");
             File.WriteAllText(Path.Combine(run.DataDir, "Saves/player_1.json"), "{}");
-            run.Run(Play(Fly, "hold e 0.6", "wait 15.2", "screen", "wait 3", "screen", "wait 4", "screen", "click RetryButton", "wait 0.3"));
+            run.Run(Play(Fly, "hold e 0.6", "wait 15.2", "screen", "wait 3", "screen", "wait 4", "screen", "click RetryButton", "wait 0.3", "hold w 0.5", "screen"));
             string[] screens = Screens(run);
 
             Assert.Contains("Removed all money: 0", run.Output);
@@ -100,6 +100,8 @@ namespace Game.Tests
             Assert.Contains("button RetryButton", screens[2]);
             Assert.False(File.Exists(Path.Combine(run.DataDir, "Saves/player_1.json")));
             Assert.Contains("Quota initialized, current: { number: 0, quota: 150, remaining: 3 }", run.Output.Split("Quota expired")[1]);
+            Assert.Contains("cursor: hidden, locked", screens[3]);
+            Assert.Contains("player: WalkingState", screens[3]);
         }
 
         [Fact]
@@ -113,15 +115,21 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void DeadPlayerSpectatesLivingTeammateThenTheShipWhenNoneIsLeft()
+        public void DeadPlayerSpectatesLivingTeammatesNextAndPreviousThenTheShipWhenNoneIsLeft()
         {
-            var run = new HostRun().Run(Play("join Bob", "wait 0.1", IntoShredder, "wait 4", "screen",
-                "drop Bob", "wait 0.1", "press leftButton", "wait 0.1"));
+            var run = new HostRun().Run(Play("join Bob", "join Carol", "wait 0.1", IntoShredder, "wait 4", "screen",
+                "press leftButton", "release leftButton", "wait 0.1", "screen", "press rightButton", "release rightButton", "wait 0.1", "screen",
+                "drop Bob", "drop Carol", "wait 0.1", "press leftButton", "wait 0.1"));
             string[] beforeAndAfterDrop = run.Output.Split(" disconnected");
+            string[] followed = Regex.Matches(run.Output, @"SpectatorCamera follows SteamPlayer\(Clone\) \(netId (\d+)\)")
+                .Select(m => m.Groups[1].Value).ToArray();
 
             Assert.Contains("charge 0,", beforeAndAfterDrop[0]);
             Assert.DoesNotContain("Warp view Enabled", beforeAndAfterDrop[0]);
-            Assert.Contains("Warp view Enabled", beforeAndAfterDrop[1]);
+            Assert.Equal(3, followed.Length);
+            Assert.NotEqual(followed[0], followed[1]);
+            Assert.Equal(followed[0], followed[2]);
+            Assert.Contains("Warp view Enabled", beforeAndAfterDrop[2]);
         }
 
         [Fact]

@@ -50,6 +50,7 @@ namespace Game.Infrastructure.Core.Lobby.SkinCustomization
 
             _skinData.Head = index;
             _heads[index].Key.gameObject.SetActive(true);
+            OnHeadColorChosen(_skinData.HeadColor);
         }
 
         private void OnHeadColorChosen(int index)

@@ -48,7 +48,7 @@ namespace Game.Infrastructure.Core.Player.Audio
         private void HandleFootSteps()
         {
             // Only the owning client times steps; other clients hear them through the RPCs.
-            if (!_playerMovement.enabled) return;
+            if (!_playerMovement.IsEnabled) return;
             
             float stepInterval;
             bool isRunning = false;

@@ -93,6 +93,8 @@ namespace Game.Infrastructure.Core.Player.Movement
         }
 
         private bool _enabled = true;
+
+        public bool IsEnabled => _enabled;
         /// <summary>
         /// Sets the enabled state of the script.
         /// </summary>

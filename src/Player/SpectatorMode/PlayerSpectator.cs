@@ -152,9 +152,9 @@ namespace Game.Infrastructure.Core.Player.SpectatorMode
             }
 
             PlayerCharge next = null;
-            // Step 0 checks the current index itself, so a still-valid current target can be
-            // picked again unless excluded.
-            for (int step = 0; step < list.Count; step++)
+            // With a current target the search starts at the next index and ends back on it, so the
+            // current target is kept only when no other candidate is valid.
+            for (int step = currentTarget != null ? 1 : 0; step <= list.Count; step++)
             {
                 // Определяем кандидата со смещением sign*step с учетом циклического перехода
                 int candidateIdx = ((idx + sign * step) % list.Count + list.Count) % list.Count;

@@ -26,5 +26,7 @@ namespace UnityEngine
         public void SetVector(string name, Vector4 value) => SetVector(Shader.PropertyToID(name), value);
 
         public void SetVector(int nameID, Vector4 value) => Properties.SetVector(nameID, value);
+
+        public Vector4 GetVector(string name) => Properties.GetVector(Shader.PropertyToID(name));
     }
 }

@@ -99,6 +99,9 @@ namespace Game.Infrastructure.Core.Player.Movement.States
         /// </summary>
         public virtual void CheckJumpBuffer(PlayerMovementContext context)
         {
+            if (!context.IsJumpBuffered)
+                return;
+
             // An expired buffer is cleared here as well, so a late press cannot start a jump.
             if (Time.time - context.JumpBufferStartTime > context.JumpBufferTime)
             {

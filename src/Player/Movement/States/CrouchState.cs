@@ -88,9 +88,9 @@ namespace Game.Infrastructure.Core.Player.Movement.States
                 }
                 else
                 {
-                    // Running needs forward input on the move y axis; sideways or backward input
-                    // goes to walking.
-                    if (context.RunRequested && context.InputSystem.MoveDirection.y > 0)
+                    // Running needs forward input on the move y axis and the stamina to start a run;
+                    // otherwise the player walks.
+                    if (context.RunRequested && context.InputSystem.MoveDirection.y > 0 && context.CanStartRunning)
                     {
                         context.TransitionTo(context.RunningState);
                     }
