@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Linq;
 using System.Text;
+using Game.Infrastructure.Core.Interactions.World;
 using Game.Infrastructure.Core.Player;
 using Game.Infrastructure.Core.Player.Charge;
 using Game.Infrastructure.Core.Player.Inventory;
@@ -202,7 +203,7 @@ namespace Host
                             + $"IsCrouching {animator.GetBool("IsCrouching")}, emotion weight {animator.GetLayerWeight(1).ToString("0.##", CultureInfo.InvariantCulture)})"));
 
             // Items in the world that hang on a networked object (gum stuck to it), and where they are.
-            foreach (Game.Infrastructure.Core.Interactions.World.WorldItem item in UnityEngine.Object.FindObjectsByType<Game.Infrastructure.Core.Interactions.World.WorldItem>(FindObjectsSortMode.None)
+            foreach (WorldItem item in UnityEngine.Object.FindObjectsByType<WorldItem>(FindObjectsSortMode.None)
                 .Where(i => i.transform.parent != null && i.transform.parent.GetComponent<NetworkIdentity>() != null))
                 Console.WriteLine($"item {item.name} at {item.transform.position} on {item.transform.parent.name}");
 
@@ -281,7 +282,7 @@ namespace Host
                 + (movement.GetComponent<CharacterController>().isGrounded ? "grounded" : "airborne")
                 + $", view (yaw {F(panTilt.PanAxis.Value)}, pitch {F(panTilt.TiltAxis.Value)}, fov {F(panTilt.GetComponent<CinemachineCamera>().Lens.FieldOfView)}), head {head}");
 
-            // The body's part of the view: head and body turns, the camera's bob offset and the holder's tilt.
+            // The body's part of the view: head and body turns, the camera's bob offset, the holder's tilt and the hands.
             Transform body = movement.transform.Find("Visuals/Body");
             Vector3 headAngles = body.Find("Head").eulerAngles, bob = panTilt.transform.localPosition;
             Vector3 hands = panTilt.transform.parent.Find("ClientHands").eulerAngles;

@@ -10,7 +10,7 @@ namespace MetaVoiceChat
         /// <summary>While true, captured frames are not sent.</summary>
         public ReactiveProperty<bool> isInputMuted { get; } = new ReactiveProperty<bool>(false);
 
-        internal void Send(int index, float[] samples)
+        internal void Send(float[] samples)
         {
             var peak = 0f;
             foreach (var sample in samples)

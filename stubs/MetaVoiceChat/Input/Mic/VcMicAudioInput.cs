@@ -52,7 +52,7 @@ namespace MetaVoiceChat.Input.Mic
                 return;
             }
 
-            metaVc.Send(index, frame);
+            metaVc.Send(frame);
         }
     }
 }
