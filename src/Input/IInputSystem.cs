@@ -32,7 +32,6 @@ namespace Game.Infrastructure.Core.Input
         event Action SwitchedToGameplay;
 
         Vector2 MoveDirection { get; }
-        bool UsePerforming { get; }
 
         void SwitchToUI();
         void SwitchToGameplay();

@@ -7,8 +7,8 @@ using UnityEngine.SceneManagement;
 namespace Mirror
 {
     /// <summary>
-    /// StartHost runs server and host client in this process (callbacks OnStartServer, OnStartHost,
-    /// OnStartClient, OnServerConnect, OnClientConnect; the online scene if set, then ready and player).
+    /// StartHost runs server and host client in this process (callbacks OnStartServer, OnStartClient,
+    /// OnServerConnect; the online scene if set, then ready and player).
     /// StartClient only records networkAddress: the host's machine is not run. Override Awake/OnDestroy
     /// with base calls: Awake makes the singleton.
     /// </summary>
@@ -91,8 +91,6 @@ namespace Mirror
             if (!changeScene)
                 NetworkServer.SpawnObjects();
 
-            OnStartHost();
-
             NetworkServer.AddLocalConnection();
             NetworkClient.active = true;
             NetworkClient.isConnected = true;
@@ -103,7 +101,9 @@ namespace Mirror
                 ServerChangeScene(onlineScene);
 
             OnServerConnect(NetworkServer.localConnection);
-            OnClientConnect();
+
+            if (!_changingScene)
+                ReadyHostClientAndAddPlayer();
         }
 
         /// <summary>A pure client: records the address it aims at; the host's machine is not run, so it never connects.</summary>
@@ -133,7 +133,6 @@ namespace Mirror
                 NetworkServer.StopHostClient();
 
             NetworkClient.Reset();
-            OnClientDisconnect();
 
             if (!NetworkServer.active)
                 LoadOfflineScene();
@@ -178,8 +177,8 @@ namespace Mirror
 
         /// <summary>
         /// Loads the scene on the server (and so for the host); clients are told and are not ready until
-        /// it is loaded. Then OnServerSceneChanged, the host's OnClientSceneChanged, and every remote
-        /// connection becomes ready and gets a player.
+        /// it is loaded. Then OnServerSceneChanged, and the host client and every remote connection
+        /// become ready and get a player.
         /// </summary>
         public virtual void ServerChangeScene(string newSceneName)
         {
@@ -235,7 +234,7 @@ namespace Mirror
             OnServerSceneChanged(sceneName);
 
             if (NetworkClient.active && NetworkClient.isConnected)
-                OnClientSceneChanged();
+                ReadyHostClientAndAddPlayer();
 
             foreach (NetworkConnectionToClient conn in new List<NetworkConnectionToClient>(NetworkServer.connections.Values))
             {
@@ -300,10 +299,6 @@ namespace Mirror
         {
         }
 
-        public virtual void OnStartHost()
-        {
-        }
-
         public virtual void OnServerConnect(NetworkConnectionToClient conn)
         {
         }
@@ -345,23 +340,6 @@ namespace Mirror
 
         public virtual void OnStopClient()
         {
-        }
-
-        /// <summary>By default (unless a scene change is under way) the client becomes ready and asks for its player.</summary>
-        public virtual void OnClientConnect()
-        {
-            if (!_changingScene)
-                ReadyHostClientAndAddPlayer();
-        }
-
-        public virtual void OnClientDisconnect()
-        {
-        }
-
-        /// <summary>By default the client becomes ready and asks for its player.</summary>
-        public virtual void OnClientSceneChanged()
-        {
-            ReadyHostClientAndAddPlayer();
         }
     }
 }

@@ -45,7 +45,6 @@ namespace Mirror
 
                 return _aoi;
             }
-            set => _aoi = value;
         }
 
         private static bool HostClientReady => localConnection != null && NetworkClient.active && NetworkClient.ready;

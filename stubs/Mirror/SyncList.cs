@@ -12,8 +12,6 @@ namespace Mirror
 
         /// <summary>(index) of the added item.</summary>
         public Action<int> OnAdd;
-        /// <summary>(index) of the inserted item.</summary>
-        public Action<int> OnInsert;
         /// <summary>(index, old item) when an item is replaced by a different one.</summary>
         public Action<int, T> OnSet;
         /// <summary>(index, removed item).</summary>
@@ -48,7 +46,6 @@ namespace Mirror
         public void Insert(int index, T item)
         {
             _items.Insert(index, item);
-            OnInsert?.Invoke(index);
         }
 
         public bool Remove(T item)

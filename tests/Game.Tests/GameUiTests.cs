@@ -31,17 +31,18 @@ namespace Game.Tests
         [Fact]
         public void ChargeTextFollowsTheDrainAndAtZeroHudHidesFootstepsStopAndVoiceGoesToSpectators()
         {
-            var run = new HostRun().Run(InGame("look Lever", "hold e 0.6", "wait 10", "screen",
+            var run = new HostRun().Run(InGame("wait 2", "screen", "look Lever", "hold e 0.6", "wait 10", "screen",
                 "look Shredder", "hold w 2", "wait 0.1", "screen"));
             string[] screens = run.Output.Split("== screen");
 
-            float charge = float.Parse(Regex.Match(screens[1], @"charge ([\d.]+),").Groups[1].Value, CultureInfo.InvariantCulture);
+            float charge = float.Parse(Regex.Match(screens[2], @"charge ([\d.]+),").Groups[1].Value, CultureInfo.InvariantCulture);
 
+            Assert.Contains("charge 100,", screens[1]);
             Assert.InRange(charge, 90f, 99.4f);
-            Assert.Contains($"text ChargeText: {Math.Round(charge)}%", screens[1]);
-            Assert.Contains("charge 0", screens[2]);
-            Assert.DoesNotContain("text ChargeText", screens[2]);
-            Assert.DoesNotContain("text MoneyText", screens[2]);
+            Assert.Contains($"text ChargeText: {Math.Round(charge)}%", screens[2]);
+            Assert.Contains("charge 0", screens[3]);
+            Assert.DoesNotContain("text ChargeText", screens[3]);
+            Assert.DoesNotContain("text MoneyText", screens[3]);
             Assert.Contains("[Audio] Voice outputs to SpectatorVoiceChat\n[Audio] MainMixer transitions to Dead over 1s", run.Output);
             Assert.DoesNotContain("Foot plays", run.Output.Split("SpectatorVoiceChat")[1]);
         }

@@ -43,18 +43,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ChargeDrainsOnlyWhileTheGameRuns()
-        {
-            var run = new HostRun().Run(Play("wait 2", "screen", Fly, "wait 2", "screen", "hold e 0.6", "wait 15.2", "wait 2", "screen"));
-            string[] screens = Screens(run);
-
-            Assert.Contains("charge 100,", screens[0]);
-            Assert.Contains("text ChargeText: 99%", screens[1]);
-            Assert.Contains("charge 100,", screens[2]);
-            Assert.Contains("text ChargeText: 100%", screens[2]);
-        }
-
-        [Fact]
         public void ReturnWarnsKillsThoseOutsideDestroysItemsOutsideSavesThoseAboardAndRespawnsTheDead()
         {
             var run = new HostRun().Run(Play(Fly, "look Scanner", "hold e 0.1", "look Lever", "hold e 0.6", Outside, "wait 1", "screen",

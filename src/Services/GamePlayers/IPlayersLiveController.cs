@@ -12,6 +12,5 @@ namespace Game.Infrastructure.Core.Services.GamePlayers
         void KillAll();
         void KillPlayer(SteamPlayer steamPlayer);
         void RespawnAll();
-        void Respawn(SteamPlayer steamPlayer);
     }
 }

@@ -7,7 +7,5 @@ namespace Game.Infrastructure.Core.Services.Settings
         InputSettings Input { get; }
         GraphicsSettings Graphics { get; }
         AudioSettings Audio { get; }
-        void Save();
-        void Load();
     }
 }

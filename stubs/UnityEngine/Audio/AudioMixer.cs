@@ -15,9 +15,6 @@ namespace UnityEngine.Audio
             this.name = name;
         }
 
-        /// <summary>Not Unity's: the snapshot last transitioned to, or null.</summary>
-        public AudioMixerSnapshot CurrentSnapshot { get; internal set; }
-
         public bool SetFloat(string name, float value)
         {
             _floats[name] = value;
@@ -53,7 +50,6 @@ namespace UnityEngine.Audio
 
         public void TransitionTo(float timeToReach)
         {
-            audioMixer.CurrentSnapshot = this;
             string seconds = timeToReach.ToString("0.##", CultureInfo.InvariantCulture);
             Console.WriteLine($"[Audio] {audioMixer.name} transitions to {name} over {seconds}s");
         }

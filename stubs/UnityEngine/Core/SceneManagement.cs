@@ -119,7 +119,6 @@ namespace UnityEngine.SceneManagement
         private static int _nextHandle;
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;
-        public static event Action<Scene> sceneUnloaded;
 
         public static int sceneCount => _loaded.Count;
 
@@ -238,8 +237,6 @@ namespace UnityEngine.SceneManagement
 
             if (_active == data)
                 _active = _loaded.FirstOrDefault();
-
-            sceneUnloaded?.Invoke(new Scene(data));
         }
 
         internal static IEnumerable<GameObject> AllRootObjects() =>

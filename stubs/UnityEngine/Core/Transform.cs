@@ -5,12 +5,6 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-    public enum Space
-    {
-        World,
-        Self
-    }
-
     public class Transform : Component, IEnumerable
     {
         internal readonly List<Transform> Children = new List<Transform>();
@@ -188,12 +182,6 @@ namespace UnityEngine
         public void LookAt(Vector3 worldPosition) => rotation = Quaternion.LookRotation(worldPosition - position);
 
         public void LookAt(Transform target) => LookAt(target.position);
-
-        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
-        {
-            Quaternion delta = Quaternion.Euler(eulers);
-            rotation = relativeTo == Space.Self ? rotation * delta : delta * rotation;
-        }
 
         internal IEnumerable<Transform> SelfAndDescendants()
         {

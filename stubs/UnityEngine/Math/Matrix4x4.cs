@@ -1,6 +1,5 @@
 // Stand-in for Unity's Matrix4x4.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -101,13 +100,6 @@ namespace UnityEngine
             }
         }
 
-        public Quaternion rotation => Quaternion.FromMatrix(this);
-
-        public Vector3 lossyScale => new Vector3(
-            new Vector3(m00, m10, m20).magnitude,
-            new Vector3(m01, m11, m21).magnitude,
-            new Vector3(m02, m12, m22).magnitude);
-
         // Translation * rotation * scale: scales first, then rotates, then moves.
         public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
         {
@@ -120,8 +112,6 @@ namespace UnityEngine
                 new Vector4(forward.x, forward.y, forward.z, 0f),
                 new Vector4(pos.x, pos.y, pos.z, 1f));
         }
-
-        public static Matrix4x4 Scale(Vector3 vector) => TRS(Vector3.zero, Quaternion.identity, vector);
 
         // The zero matrix when this one cannot be inverted.
         public Matrix4x4 inverse
@@ -189,15 +179,6 @@ namespace UnityEngine
             return result;
         }
 
-        public static Vector4 operator *(Matrix4x4 lhs, Vector4 vector)
-        {
-            return new Vector4(
-                lhs.m00 * vector.x + lhs.m01 * vector.y + lhs.m02 * vector.z + lhs.m03 * vector.w,
-                lhs.m10 * vector.x + lhs.m11 * vector.y + lhs.m12 * vector.z + lhs.m13 * vector.w,
-                lhs.m20 * vector.x + lhs.m21 * vector.y + lhs.m22 * vector.z + lhs.m23 * vector.w,
-                lhs.m30 * vector.x + lhs.m31 * vector.y + lhs.m32 * vector.z + lhs.m33 * vector.w);
-        }
-
         public static bool operator ==(Matrix4x4 lhs, Matrix4x4 rhs) => lhs.Equals(rhs);
         public static bool operator !=(Matrix4x4 lhs, Matrix4x4 rhs) => !lhs.Equals(rhs);
 
@@ -223,18 +204,6 @@ namespace UnityEngine
                 hash.Add(this[i]);
             }
             return hash.ToHashCode();
-        }
-
-        public override string ToString()
-        {
-            var c = CultureInfo.InvariantCulture;
-            var lines = new string[4];
-            for (var r = 0; r < 4; r++)
-            {
-                lines[r] = string.Join("\t", this[r, 0].ToString("F5", c), this[r, 1].ToString("F5", c),
-                    this[r, 2].ToString("F5", c), this[r, 3].ToString("F5", c));
-            }
-            return string.Join("\n", lines) + "\n";
         }
     }
 }

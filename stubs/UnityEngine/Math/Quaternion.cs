@@ -196,14 +196,6 @@ namespace UnityEngine
             return Normalize(q);
         }
 
-        internal static Quaternion FromMatrix(Matrix4x4 m)
-        {
-            var r = new Vector3(m.m00, m.m10, m.m20).normalized;
-            var u = new Vector3(m.m01, m.m11, m.m21).normalized;
-            var f = new Vector3(m.m02, m.m12, m.m22).normalized;
-            return FromBasis(r, u, f);
-        }
-
         // Shortest rotation that turns fromDirection onto toDirection.
         public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection)
         {
@@ -265,18 +257,6 @@ namespace UnityEngine
                 (float)(wa * a.y + wb * b.y),
                 (float)(wa * a.z + wb * b.z),
                 (float)(wa * a.w + wb * b.w)));
-        }
-
-        public static Quaternion Lerp(Quaternion a, Quaternion b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
-
-        public static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
-        {
-            var sign = Dot(a, b) < 0f ? -1f : 1f;
-            return Normalize(new Quaternion(
-                a.x + (sign * b.x - a.x) * t,
-                a.y + (sign * b.y - a.y) * t,
-                a.z + (sign * b.z - a.z) * t,
-                a.w + (sign * b.w - a.w) * t));
         }
 
         public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)

@@ -20,21 +20,6 @@ namespace UnityEngine
         {
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity,
-            int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-            PhysicsWorld.Default.Raycast(origin, direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
-
-        public static Collider[] OverlapSphere(Vector3 position, float radius, int layerMask = -1,
-            QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-            PhysicsWorld.Default.Overlap(Shape.Sphere(position, radius), layerMask, queryTriggerInteraction).ToArray();
-
-        public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents) =>
-            OverlapBox(center, halfExtents, Quaternion.identity);
-
-        public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask = -1,
-            QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-            PhysicsWorld.Default.Overlap(Shape.Box(center, orientation, halfExtents), layerMask, queryTriggerInteraction).ToArray();
-
         /// <summary>Whether any collider overlaps the capsule between the centres of its end spheres.</summary>
         public static bool CheckCapsule(Vector3 start, Vector3 end, float radius, int layerMask = DefaultRaycastLayers,
             QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>

@@ -1,4 +1,3 @@
-using Game.Infrastructure.Networks.Messages;
 using Mirror;
 using UnityEngine.SceneManagement;
 

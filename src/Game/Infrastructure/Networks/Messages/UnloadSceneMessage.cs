@@ -1,6 +1,6 @@
 using Mirror;
 
-namespace Game.Infrastructure.Networks.Messages
+namespace Game.Infrastructure.Networks
 {
     public struct UnloadSceneMessage : NetworkMessage
     {
