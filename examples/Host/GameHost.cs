@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using Game.Infrastructure.Core.Interactions.World;
 using Game.Infrastructure.Core.Player;
@@ -146,8 +147,8 @@ namespace Host
         private static void RunContextMenu(string name, string item)
         {
             foreach (Component component in Find<Transform>(name).GetComponents<Component>())
-                foreach (System.Reflection.MethodInfo method in component.GetType().GetMethods().Where(m => m.GetCustomAttributes(typeof(ContextMenu), true)
-                    .Any(a => ((ContextMenu)a).menuItem == item)))
+                foreach (MethodInfo method in component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                    .Where(m => m.GetCustomAttributes(typeof(ContextMenu), true).Any(a => ((ContextMenu)a).menuItem == item)))
                     method.Invoke(component, null);
         }
 

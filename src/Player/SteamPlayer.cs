@@ -77,12 +77,12 @@ namespace Game.Infrastructure.Core.Player
             // A lose panel or a pause left in the last game keeps input in UI mode; play starts in
             // gameplay mode.
             ServiceLocator.G.Get<IInputSystem>().SwitchToGameplay();
+            // notify other listeners before the restored inventory arrives, so the views show it
+            LocalPlayerSpawned?.Invoke(this);
+
             var steamId = global::Steamworks.SteamUser.GetSteamID().ToString();
             CmdAddPlayer(steamId);
             CmdSetSteamId(steamId);
-
-            // notify other listeners
-            LocalPlayerSpawned?.Invoke(this);
         }
 
         public override void OnStopLocalPlayer()

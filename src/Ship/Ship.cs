@@ -237,6 +237,7 @@ namespace Game.Infrastructure.Core.Ship
             _animator.Play(RunAnimation, 1);
 
             RpcStartShip();
+            RpcPlayEffect();
 
             await UniTask.Delay(TimeSpan.FromSeconds(_flyTime));
 

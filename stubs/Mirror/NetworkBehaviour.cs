@@ -73,8 +73,14 @@ namespace Mirror
         {
         }
 
+        internal override void OnBuilt() => SnapshotSyncVars();
+
+        /// <summary>Keeps the values seen when the object was built, so changes made before Spawn run their hooks at Spawn.</summary>
         internal void SnapshotSyncVars()
         {
+            if (_syncVarValues != null)
+                return;
+
             SyncVarInfo[] vars = SyncVarsOf(GetType());
             _syncVarValues = new object[vars.Length];
 

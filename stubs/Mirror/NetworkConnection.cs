@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Serialization;
 
 namespace Mirror
@@ -26,6 +27,7 @@ namespace Mirror
         private static readonly JsonSerializerSettings _printSettings = new JsonSerializerSettings
         {
             ContractResolver = new PublicFieldsResolver(),
+            Converters = { new StringEnumConverter() },
             ReferenceLoopHandling = ReferenceLoopHandling.Ignore
         };
 

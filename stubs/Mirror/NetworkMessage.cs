@@ -1,4 +1,4 @@
-// Stand-in for Mirror's NetworkMessage marker and the scene message the server sends its clients.
+// Stand-in for Mirror's NetworkMessage marker and the scene message (and its operation) the server sends its clients.
 namespace Mirror
 {
     public interface NetworkMessage
@@ -8,5 +8,12 @@ namespace Mirror
     public struct SceneMessage : NetworkMessage
     {
         public string sceneName;
+        public SceneOperation sceneOperation;
+    }
+
+    public enum SceneOperation
+    {
+        Normal,
+        LoadAdditive
     }
 }

@@ -8,9 +8,9 @@ namespace UnityEngine
 {
     public static class Engine
     {
-        /// <summary>Raised each fixed step before FixedUpdate: the physics step.</summary>
+        /// <summary>Raised each fixed step after FixedUpdate: the physics step.</summary>
         public static event Action PhysicsStepping;
-        /// <summary>Raised after each fixed step (physics, then FixedUpdate).</summary>
+        /// <summary>Raised after each fixed step (FixedUpdate, then physics).</summary>
         public static event Action FixedStepped;
         /// <summary>Raised each frame before the Update messages.</summary>
         public static event Action Updating;
@@ -26,8 +26,8 @@ namespace UnityEngine
             Time.time += Time.fixedDeltaTime;
             SceneManager.ProcessPending();
             Runtime.RunStarts();
-            PhysicsStepping?.Invoke();
             Runtime.SendToAll("FixedUpdate");
+            PhysicsStepping?.Invoke();
             FixedStepped?.Invoke();
             Coroutines.Resume(Coroutines.Phase.Fixed);
             Runtime.RunStarts();

@@ -32,7 +32,7 @@ namespace Game.Tests
         public void ChargeTextFollowsTheDrainAndAtZeroHudHidesFootstepsStopAndVoiceGoesToSpectators()
         {
             var run = new HostRun().Run(InGame("wait 2", "screen", "look Lever", "hold e 0.6", "wait 10", "screen",
-                "look Shredder", "hold w 2", "wait 0.1", "screen"));
+                "menu SteamPlayer(Clone) Suicide", "hold w 2", "wait 0.1", "screen"));
             string[] screens = run.Output.Split("== screen");
 
             float charge = float.Parse(Regex.Match(screens[2], @"charge ([\d.]+),").Groups[1].Value, CultureInfo.InvariantCulture);

@@ -10,7 +10,10 @@ namespace Game.Tests
         private static readonly string[] InGame =
             { "click HostButton", "wait 0.1", "click ReadyButton", "wait 0.1", "click StartGameButton", "wait 0.3" };
 
-        /// <summary>Plays in the Game scene; "aim X" looks at X and lets the view turn, "take X" then picks it up.</summary>
+        /// <summary>
+        /// Plays in the Game scene; "aim X" looks at X and lets the view turn, "take X" then picks it up; "north" walks
+        /// from the spawn to the items lying north of the ship, "south" back.
+        /// </summary>
         private static string Play(params string[] commands) =>
             new HostRun().Run(InGame.Concat(commands.SelectMany(Expand)).ToArray()).Output;
 
@@ -18,13 +21,15 @@ namespace Game.Tests
         {
             ["aim", .. var x] => new[] { "look " + string.Join(" ", x), "wait 0.1" },
             ["take", var x] => new[] { "look " + x, "wait 0.1", "hold e 0.1" },
+            ["north"] => HostRun.North,
+            ["south"] => HostRun.South,
             _ => new[] { command }
         };
 
         [Fact]
         public void PickingUpFillsCurrentSlotWithItemStateAndTakenSlotLeavesItemLying()
         {
-            string output = Play("aim Battery", "screen", "hold e 0.1", "screen", "take Kefir", "screen", "look Battery",
+            string output = Play("north", "aim Battery", "screen", "hold e 0.1", "screen", "take Kefir", "screen", "look Battery",
                 "press 2", "take Kefir", "screen");
             string[] screens = output.Split("== screen");
 
@@ -55,8 +60,8 @@ namespace Game.Tests
         [Fact]
         public void HeldScannerAndHandsFollowSlotAndScanShowsNon()
         {
-            string output = Play("take Scanner", "press 2", "wait 0.1", "screen", "press 1", "aim 0 -30", "press leftButton",
-                "wait 0.5", "screen", "wait 0.6", "release leftButton", "screen");
+            string output = Play("north", "take Scanner", "press 2", "wait 0.1", "screen", "press 1", "aim 0 -30", "press leftButton",
+                "wait 0.5", "screen", "wait 0.6", "release leftButton", "screen", "hold g 0.1", "wait 0.5", "screen");
             string[] screens = output.Split("== screen");
 
             Assert.DoesNotContain("ScannerFppScreen", screens[1]);
@@ -68,12 +73,13 @@ namespace Game.Tests
             Assert.Contains("image UseProgressFill: fill 0.50", screens[2]);
             Assert.Contains("text ScannerFppScreen: NON", screens[3]);
             Assert.Contains("slot 1: Scanner {\"LastScannedReward\":-1}", screens[3]);
+            Assert.Contains("text ScannerModelScreen: NON", screens[4]);
         }
 
         [Fact]
         public void ThrowChargesBarBackCancelsAndBatteryLosesChargeOnHardHits()
         {
-            string output = Play("take Battery", "aim Wall", "press g", "wait 0.5", "screen", "press rightButton", "release g",
+            string output = Play("north", "take Battery", "south", "aim Wall", "press g", "wait 0.5", "screen", "press rightButton", "release g",
                 "wait 0.1", "screen", "hold g 1", "wait 1.5", "take Battery(Clone)", "screen", "aim Wall", "hold g 1", "wait 1.5", "screen");
             string[] screens = output.Split("== screen");
 
@@ -89,7 +95,7 @@ namespace Game.Tests
         [Fact]
         public void DyingPlayerDropsEveryItem()
         {
-            string screen = Play("take Battery", "press 2", "take Kefir", "aim -120 0", "hold w 0.5", "wait 0.5", "screen").Split("== screen")[1];
+            string screen = Play("north", "take Battery", "press 2", "take Kefir", "menu SteamPlayer(Clone) Suicide", "wait 0.5", "screen").Split("== screen")[1];
 
             Assert.Contains("charge 0,", screen);
             Assert.DoesNotContain("slot ", screen);
@@ -98,7 +104,7 @@ namespace Game.Tests
         [Fact]
         public void KefirIsDrunkOnceAndBreaksWhenThrownHard()
         {
-            string output = Play("take Kefir", "press leftButton", "wait 1", "screen", "wait 1", "release leftButton", "press leftButton",
+            string output = Play("north", "take Kefir", "south", "press leftButton", "wait 1", "screen", "wait 1", "release leftButton", "press leftButton",
                 "wait 0.5", "screen", "release leftButton", "aim Wall", "hold g 1", "wait 1", "look Kefir(Clone)");
             string[] screens = output.Split("== screen");
 
@@ -114,7 +120,7 @@ namespace Game.Tests
         [Fact]
         public void BatteryOnPedestalChargesWhileWheelTurnsUntilJumpDismountsWithoutAJump()
         {
-            string output = Play("take Battery", "aim Wall", "hold g 1", "wait 1.5", "take Battery(Clone)", "aim ChargingPedestal",
+            string output = Play("north", "take Battery", "south", "aim Wall", "hold g 1", "wait 1.5", "take Battery(Clone)", "aim ChargingPedestal",
                 "screen", "hold leftButton 1.1", "aim ChargingWheel", "hold e 1.1", "aim ChargingWheel", "screen", "hold w 0.4",
                 "press space", "wait 1", "take Battery(Clone)", "hold w 0.2", "screen");
             string[] screens = output.Split("== screen");
@@ -131,7 +137,7 @@ namespace Game.Tests
         [Fact]
         public void GravityGunLiftsItemsInItsConeUntilReleased()
         {
-            string output = Play("take GravityGun", "aim Battery", "wait 1", "press leftButton", "wait 0.5", "screen", "release leftButton",
+            string output = Play("north", "take GravityGun", "aim Battery", "wait 1", "press leftButton", "wait 0.5", "screen", "release leftButton",
                 "wait 0.1");
             string[] screens = output.Split("== screen");
 
@@ -145,12 +151,15 @@ namespace Game.Tests
         [Fact]
         public void ItemsFallInsideGravityZoneFloatOutsideAndGumSticksToWhatItHitsAndFollowsIt()
         {
-            string output = Play("take Battery", "aim 180 -70", "hold g 0.6", "wait 3", "take Scanner", "aim 180 -70", "hold g 1",
+            string output = Play("north", "take Battery", "aim 180 -70", "hold g 0.6", "wait 3", "take Scanner", "aim 180 -70", "hold g 1",
                 "wait 4", "take Gum", "aim -45 45", "hold g 0.2", "wait 0.5", "screen", "look 180 0", "hold w 1", "screen");
+            string[] letGoOutside = Play("north", "take Scanner", "look -90 0", "hold w 5", "wait 0.5", "press g", "release g", "wait 0.5",
+                "aim Scanner(Clone)", "screen", "wait 5", "aim Scanner(Clone)", "screen").Split("== screen");
             string[] screens = output.Split("== screen");
 
             Assert.Contains("[Audio] Battery(Clone) plays impact", output);
             Assert.DoesNotContain("Scanner(Clone) plays", output);
+            Assert.Equal(Regex.Match(letGoOutside[1], @"pitch [\d.-]+").Value, Regex.Match(letGoOutside[2], @"pitch [\d.-]+").Value);
             Assert.Single(Regex.Matches(output, @"Gum\(Clone\) plays stick"));
             Assert.Contains("on SteamPlayer(Clone)", screens[1]);
             float[] Moved(string pattern) => new[] { 1, 2 }.SelectMany(i => Regex.Match(screens[i], pattern).Groups[1].Value.Split(", "))

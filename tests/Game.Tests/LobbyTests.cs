@@ -64,7 +64,7 @@ namespace Game.Tests
             string bob = SteamFriends.AddFriend("Bob").ToString();
             var run = new HostRun().Run("click HostButton", "wait 0.1", "join Bob", "wait 0.1", "drop Bob", "wait 0.1");
 
-            Assert.Contains($"[Net] to {bob}: SceneMessage {{\"sceneName\":\"Lobby\"}}", run.Output);
+            Assert.Contains($"[Net] to {bob}: SceneMessage {{\"sceneName\":\"Lobby\",\"sceneOperation\":\"Normal\"}}", run.Output);
             Assert.Contains($"[Net] {bob} disconnected", run.Output);
             Assert.Contains("[LobbyPlayersService]: No player with id 0", run.Output);
         }
@@ -76,7 +76,7 @@ namespace Game.Tests
             var run = new HostRun().Run("click HostButton", "wait 0.1", "join Bob", "wait 0.1", "click ReadyButton",
                 "wait 0.1", "click StartGameButton", "wait 0.1", "screen");
 
-            Assert.Contains($"[Net] to {bob}: SceneMessage {{\"sceneName\":\"Game\"}}", run.Output);
+            Assert.Contains($"[Net] to {bob}: SceneMessage {{\"sceneName\":\"Game\",\"sceneOperation\":\"Normal\"}}", run.Output);
             Assert.Contains("== screen: Game (host)", run.Output);
         }
 
@@ -94,7 +94,7 @@ namespace Game.Tests
         public void SkinChoicesStepWithinBoundsAndAreSavedAndLoaded()
         {
             var first = new HostRun().Run("click HostButton", "wait 0.1", "click HeadColorNext", "click HeadPrev", "click HeadNext", "click HeadNext",
-                "click HeadNext", "click HeadNext", "click BodyColorNext", "screen", "click QuitGameButton", "wait 0.1");
+                "click HeadNext", "click HeadNext", "click BodyColorNext", "screen", "quit");
 
             Assert.Equal("{\"Head\":2,\"HeadColor\":1,\"BodyColorMain\":1}", first.File("Saves/skin_save.json"));
             Assert.Contains("swatch HeadMesh2: (1.00, 1.00, 0.25, 0.25)", first.Output);

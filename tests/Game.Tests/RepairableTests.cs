@@ -23,22 +23,33 @@ namespace Game.Tests
             return (output, output.Split("== screen"));
         }
 
-        private static string Aim(double x, double y, double z) =>
+        internal static string Aim(double x, double y, double z) =>
             FormattableString.Invariant($"look {Math.Atan2(x, z + 2) * 180 / Math.PI} {-Math.Atan2(y - 1.6, Math.Sqrt(x * x + (z + 2) * (z + 2))) * 180 / Math.PI}");
 
         /// <summary>Takes the batteries lying at these x into slots 1-4, opens the box at boxX and inserts them one by one.</summary>
-        private static IEnumerable<string> Fill(double boxX, params double[] batteries) =>
+        internal static IEnumerable<string> Fill(double boxX, params double[] batteries) =>
             batteries.SelectMany((x, i) => new[] { $"hold {i + 1} 0.02", Aim(x, 0.1, -0.8), "hold e 0.1" })
                 .Concat(new[] { Aim(boxX, 1.4, -3.85), "wait 0.1", "hold e 1.1" })
                 .Concat(batteries.SelectMany((_, i) => new[] { $"hold {i + 1} 0.02", "hold leftButton 1.1" }))
                 .Append("screen");
 
         /// <summary>Mouse motion round a circle, an eighth of a turn a frame, clockwise (sign 1) or not.</summary>
-        private static IEnumerable<string> Circle(int eighths, int sign = 1) => Enumerable.Range(0, eighths).SelectMany(k =>
+        internal static IEnumerable<string> Circle(int eighths, int sign = 1) => Enumerable.Range(0, eighths).SelectMany(k =>
         {
             double a = sign * k * Math.PI / 4, b = a + sign * Math.PI / 4;
             return new[] { FormattableString.Invariant($"mouse {1000 * (Math.Sin(b) - Math.Sin(a)):0} {1000 * (Math.Cos(b) - Math.Cos(a)):0}"), "wait 0.02" };
         });
+
+        /// <summary>
+        /// From aboard, docked: enters the station, repairs the start room's fuse box at x = 1.5, ventilation and hole
+        /// ($150 in all), throws the screwdriver away and comes back aboard.
+        /// </summary>
+        internal static IEnumerable<string> RepairStartRoom() => Enter.Skip(9).Concat(Fill(1.5, -1.8, -1.4, -1, -0.6))
+            .Concat(new[] { "hold 1 0.02", Aim(-0.2, 0.02, -0.8), "hold e 0.1", "hold 2 0.02", Aim(0.2, 0.01, -0.8), "hold e 0.1",
+                "hold 1 0.02", Aim(-0.35, 3, -3.85), "wait 0.1", "press leftButton" })
+            .Concat(Circle(26)).Concat(new[] { "release leftButton", "wait 1.1", Aim(0.35, 3, -3.85), "wait 0.1", "press leftButton" })
+            .Concat(Circle(26)).Concat(new[] { "release leftButton", "wait 0.1", "hold 2 0.02", Aim(0.75, 0.05, 0.2), "wait 0.1",
+                "hold leftButton 1.1", "hold 1 0.02", "hold g 0.1", "look Exit", "hold e 1.1", "wait 0.1" });
 
         private static string Jingles(string part) =>
             string.Join(" ", Regex.Matches(part, @"FuseBoxAudio plays (FuseJingle\d|FuseLose|FuseWin)").Select(m => m.Groups[1].Value));
@@ -46,7 +57,8 @@ namespace Game.Tests
         [Fact]
         public void ScannerAimedAtARepairableShowsItsReward()
         {
-            string[] commands = Enter.Take(6).Concat(new[] { "look Scanner", "wait 0.1", "hold e 0.1" }).Concat(Enter.Skip(6))
+            string[] commands = Enter.Take(6).Concat(HostRun.North).Concat(new[] { "look Scanner", "wait 0.1", "hold e 0.1" })
+                .Concat(HostRun.South).Concat(Enter.Skip(6))
                 .Concat(new[] { Aim(-1.5, 1.4, -3.85), "wait 0.1", "hold leftButton 2", "screen" }).ToArray();
 
             Assert.Contains("text ScannerFppScreen: $50", new HostRun().Run(commands).Output);

@@ -10,7 +10,7 @@ namespace Game.Tests
     {
         private static readonly string[] ToGame = { "click HostButton", "wait 0.1", "click ReadyButton", "wait 0.1", "click StartGameButton", "wait 0.2" };
         private static readonly string[] Fly = { "look Lever", "hold e 0.6", "wait 6" };
-        private static readonly string[] IntoShredder = { "look Shredder", "hold w 1" };
+        private static readonly string[] Die = { "menu SteamPlayer(Clone) Suicide" };
         private static readonly string[] Outside = { "look Entrance", "hold w 2" };
 
         private static string[] Play(params object[] parts) =>
@@ -45,8 +45,8 @@ namespace Game.Tests
         [Fact]
         public void ReturnWarnsKillsThoseOutsideDestroysItemsOutsideSavesThoseAboardAndRespawnsTheDead()
         {
-            var run = new HostRun().Run(Play(Fly, "look Scanner", "hold e 0.1", "look Lever", "hold e 0.6", Outside, "wait 1", "screen",
-                "wait 9.5", "screen", "wait 5.2", "screen"));
+            var run = new HostRun().Run(Play(Fly, HostRun.North, "look Scanner", "hold e 0.1", "press 2", "look Kefir", "hold e 0.1", HostRun.South,
+                "hold g 0.1", "press 1", "look Lever", "hold e 0.6", Outside, "wait 1", "screen", "wait 9.5", "screen", "wait 5.2", "screen"));
             string[] screens = Screens(run);
 
             Assert.Matches(@"text AttentionText: [78]( \(alpha [\d.]+\))?\n", screens[0]);
@@ -58,16 +58,15 @@ namespace Game.Tests
             Assert.Contains("text OrderEndText: 0", screens[2]);
             Assert.DoesNotContain("Scanner", screens[2]);
             string save = run.File("Saves/ship_save.json");
-            Assert.Equal(6, Count(save, "\"Id\""));
+            Assert.Equal(1, Count(save, "\"Id\""));
             Assert.DoesNotContain(Animator.StringToHash("Scanner").ToString(), save);
         }
 
         [Fact]
         public void ShipReturnsByItselfWhenEveryoneIsDead()
         {
-            var run = new HostRun().Run(Play(Fly, IntoShredder, "wait 16", "screen"));
+            var run = new HostRun().Run(Play(Fly, Die, "wait 16", "screen"));
 
-            Assert.Contains("[Audio] ShredderAudio plays Shred", run.Output);
             Assert.Contains("[Audio] DoorAudio plays DoorClose", run.Output);
             Assert.Contains("Day passed, current: { number: 0, quota: 150, remaining: 2 }", run.Output);
             Assert.Contains("charge 100,", Screens(run)[0]);
@@ -83,6 +82,7 @@ namespace Game.Tests
 
             Assert.Contains("Removed all money: 0", run.Output);
             Assert.Contains("text PaymentOverdueText: Payment overdue", screens[0]);
+            Assert.DoesNotContain("text InteractionHint: Fly to the order", screens[0]);
             Assert.Contains("charge 0,", screens[1]);
             Assert.Contains("text LoseText: Quota failed", screens[2]);
             Assert.Contains("button RetryButton", screens[2]);
@@ -93,19 +93,25 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ItemDroppedInShredderPaysOnceAndVanishes()
+        public void LockedShredderIsCoveredAndOnceBoughtPaysOnceForAnItemDroppedInAndTakesAPlayersCharge()
         {
-            var run = new HostRun().Run(Play("look Kefir", "hold e 0.1", "look Shredder", "hold g 0.5", "wait 1", "screen"));
+            var run = ShopTests.EarningThreeTickets();
+            run.Run(Play(HostRun.North, "look Kefir", "hold e 0.1", HostRun.South, "look Shredder", "hold g 0.3", "wait 1", ShopTests.EarnThreeTickets,
+                "look ShopNext", "hold e 0.4", "look ShopBuy", "hold e 0.4", "look Kefir(Clone)", "hold e 0.1", "look Shredder", "hold g 0.5",
+                "wait 1", "screen", "look Shredder", "hold w 1", "screen"));
+            string[] screens = Screens(run);
 
+            Assert.DoesNotContain("ShredderAudio plays Shred", run.Output.Split("Item Shredder bought for 3!")[0]);
             Assert.Equal(1, Count(run.Output, "Added 15 money. Full: 15"));
-            Assert.Contains("text MoneyText: 15$", run.Output);
-            Assert.DoesNotContain("Kefir", Screens(run)[0]);
+            Assert.Contains("text MoneyText: 15$", screens[^2]);
+            Assert.DoesNotContain("Kefir", screens[^2]);
+            Assert.Contains("charge 0,", screens[^1]);
         }
 
         [Fact]
         public void DeadPlayerSpectatesLivingTeammatesNextAndPreviousThenTheShipWhenNoneIsLeft()
         {
-            var run = new HostRun().Run(Play("join Bob", "join Carol", "wait 0.1", IntoShredder, "wait 4", "screen",
+            var run = new HostRun().Run(Play("join Bob", "join Carol", "wait 0.1", Die, "wait 4", "screen",
                 "press leftButton", "release leftButton", "wait 0.1", "screen", "press rightButton", "release rightButton", "wait 0.1", "screen",
                 "drop Bob", "drop Carol", "wait 0.1", "press leftButton", "wait 0.1"));
             string[] beforeAndAfterDrop = run.Output.Split(" disconnected");
@@ -123,14 +129,19 @@ namespace Game.Tests
         [Fact]
         public void ItemsAboardAndQuotaAreSavedAndRestoredAtStart()
         {
-            var first = new HostRun().Run(Play(Fly, "hold e 0.6", "wait 15.2"));
-            var second = WithSave("ship_save.json", first.File("Saves/ship_save.json"));
-            File.Copy(Path.Combine(first.DataDir, "Saves/quota_save.json"), Path.Combine(second.DataDir, "Saves/quota_save.json"));
+            var first = new HostRun().Run(Play(HostRun.North, "look Battery", "hold e 0.1", "press 2", "look Scanner", "hold e 0.1", HostRun.South,
+                "hold g 0.1", "press 1", Fly, "hold e 0.6", "wait 15.2"));
+            var second = new HostRun();
+            Directory.CreateDirectory(Path.Combine(second.DataDir, "Saves"));
+            foreach (string file in Directory.GetFiles(Path.Combine(first.DataDir, "Saves")))
+                File.Copy(file, Path.Combine(second.DataDir, "Saves", Path.GetFileName(file)));
             second.Run(Play("screen"));
 
-            Assert.Equal(7, Count(first.File("Saves/ship_save.json"), "\"Id\""));
+            Assert.Equal(1, Count(first.File("Saves/ship_save.json"), "\"Id\""));
             Assert.Contains("remaining: 2 }", second.Output);
             Assert.Equal(2, Count(second.Output, "text ScannerModelScreen:"));
+            Assert.Contains("image Slot1Icon: fill 1.00 BatteryIcon", second.Output);
+            Assert.Contains("animator ClientHands: BatteryFppHands", second.Output);
         }
 
         [Fact]
@@ -144,6 +155,7 @@ namespace Game.Tests
             Assert.Contains("light direction (0.32, 0.77, -0.56, 0.00)", screens[0]);
             Assert.DoesNotContain("effect WarpEffect", screens[0]);
             Assert.Matches(@"shake PlayerCamera: amplitude [1-9]", screens[1]);
+            Assert.Contains("effect WarpEffect: playing", screens[1]);
             Assert.DoesNotContain("image WarpTunnel", screens[2]);
             Assert.Contains("image WarpTunnel", screens[3]);
             Assert.Contains("effect WarpEffect: playing", screens[3]);

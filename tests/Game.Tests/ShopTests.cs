@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -8,7 +7,19 @@ namespace Game.Tests
     public class ShopTests
     {
         private static readonly string[] ToGame = { "click HostButton", "wait 0.1", "click ReadyButton", "wait 0.1", "click StartGameButton", "wait 0.2" };
-        private static readonly string[] Shred = { "look Screwdriver(Clone)", "hold e 0.1", "look Shredder", "hold g 1", "wait 0.3" };
+        private static readonly string[] Fly = { "look Lever", "hold e 0.6", "wait 6" };
+
+        /// <summary>Two flights repairing the start room ($150 each): three tickets at the deposit, for a crew saved two days before it.</summary>
+        internal static readonly string[] EarnThreeTickets = Enumerable.Repeat(Fly.Concat(RepairableTests.RepairStartRoom())
+            .Concat(new[] { "look Lever", "hold e 0.6", "wait 15.2" }), 2).SelectMany(s => s).ToArray();
+
+        internal static HostRun EarningThreeTickets()
+        {
+            var run = new HostRun();
+            Directory.CreateDirectory(Path.Combine(run.DataDir, "Saves"));
+            File.WriteAllText(Path.Combine(run.DataDir, "Saves/quota_save.json"), "{\"_quotaNumber\":0,\"_remainingDays\":2}");
+            return run;
+        }
 
         private static string[] Press(string button, int times = 1) =>
             new[] { "look " + button }.Concat(Enumerable.Repeat("hold e 0.4", times)).ToArray();
@@ -32,17 +43,12 @@ namespace Game.Tests
             Assert.DoesNotContain("Queued for printing", run.Output);
         }
 
-        /// <summary>Tickets come only from a met quota: a saved crew one day before it, with twenty screwdrivers aboard to shred.</summary>
+        /// <summary>Tickets come only from a met quota.</summary>
         [Fact]
         public void TicketsFromMetQuotaUnlockPrinterOnceAndItPrintsBoughtItemAfterPrintTime()
         {
-            var run = new HostRun();
-            Directory.CreateDirectory(Path.Combine(run.DataDir, "Saves"));
-            File.WriteAllText(Path.Combine(run.DataDir, "Saves/quota_save.json"), "{\"_quotaNumber\":0,\"_remainingDays\":1}");
-            string screwdriver = $"{{\"Id\":{Animator.StringToHash("Screwdriver")}}}";
-            File.WriteAllText(Path.Combine(run.DataDir, "Saves/ship_save.json"), $"{{\"Items\":[{string.Join(",", Enumerable.Repeat(screwdriver, 20))}]}}");
-            run.Run(Play(Enumerable.Repeat(Shred, 20).SelectMany(s => s).ToArray(), new[] { "look Lever", "hold e 0.6", "wait 6", "hold e 0.6", "wait 15.2" },
-                Press("ShopBuy", 2), new[] { "look PrinterTarpaulin" }, Press("ShopNext", 2), Press("ShopBuy"),
+            var run = EarningThreeTickets();
+            run.Run(Play(EarnThreeTickets, new[] { "look Printer", "hold w 0.3" }, Press("ShopBuy", 2), new[] { "look PrinterTarpaulin" }, Press("ShopNext", 2), Press("ShopBuy"),
                 new[] { "wait 2.8", "look Battery(Clone)", "wait 0.4", "look Battery(Clone)", "hold e 0.1", "screen" }));
             string afterDeposit = run.Output.Split("Generated 3 tickets from surplus of 150")[1];
 

@@ -90,19 +90,21 @@ namespace Game.Tests
             Assert.Contains("mesh StartRoomMesh in GenerationTest at (0.00, 2.00, 0.00) size (8.00, 4.00, 8.00) (hidden)", screens[0]);
             Assert.DoesNotContain("mesh Entrance in Game", screens[0]);
             Assert.Contains("mesh StartRoomMesh in GenerationTest at (0.00, 2.00, 0.00) size (8.00, 4.00, 8.00)\n", screens[1]);
-            Assert.Contains("mesh Entrance in Game at (0.00, 1.00, -9.00) size (1.20, 2.00, 0.20) (hidden)", screens[1]);
+            Assert.Contains("mesh Entrance in Game at (0.00, 1.00, -10.00) size (1.20, 2.00, 0.20) (hidden)", screens[1]);
         }
 
         [Fact]
         public void StoppingTheGameBringsPlayersBackUnloadsTheStationEverywhereAndRaisesStateFalse()
         {
             string bob = SteamFriends.AddFriend("Bob").ToString();
-            var run = new HostRun().Run(Start.Concat(new[] { "look Lever", "hold e 0.6", "look Entrance", "hold w 4", "join Bob", "wait 0.1",
+            var run = new HostRun().Run(Start.Take(6).Append("join Bob").Append("wait 0.1").Concat(Start.Skip(6)).Concat(new[] { "look Lever", "hold e 0.6",
+                "look Entrance", "hold w 4", "wait 0.1",
                 "look Entrance", "hold e 1.1", "wait 0.1", "screen", "wait 11", "look Lever", "wait 0.1", "screen" }).ToArray());
             string[] screens = run.Output.Split("== screen").Skip(1).ToArray();
 
             Assert.Contains(": Game, GenerationTest (host)", screens[0]);
             Assert.Contains("position (0, 0, -2)", screens[0]);
+            Assert.Contains($"[Net] to {bob}: SceneMessage {{\"sceneName\":\"GenerationTest\",\"sceneOperation\":\"LoadAdditive\"}}", run.Output);
             Assert.Contains($"[Net] to {bob}: UnloadSceneMessage {{\"sceneName\":\"GenerationTest\"}}", run.Output);
             Assert.Contains(": Game (host)", screens[1]);
             Assert.DoesNotContain("position (0, 0, -2)", screens[1]);

@@ -11,8 +11,8 @@ using UnityEngine.UI;
 namespace Host.Scenes
 {
     /// <summary>
-    /// What the players handle: the items lying before the spawn, a locker, the charging wheel with
-    /// its pedestal, a wall to throw things at, and the item views.
+    /// What the players handle: the items lying north of the ship, out of its hull, a locker, the
+    /// charging wheel with its pedestal, a wall to throw things at, and the item views.
     /// </summary>
     public static partial class GameScene
     {
@@ -23,7 +23,7 @@ namespace Host.Scenes
                 ItemAssets.Screwdriver, ItemAssets.GravityGun };
 
             for (int i = 0; i < placed.Length; i++)
-                ItemAssets.Place(placed[i], new Vector3(-1.5f + i * 0.5f, 0f, 1.5f), items);
+                ItemAssets.Place(placed[i], new Vector3(i * 0.5f, 0f, 6.5f), items);
 
             ItemsBox("Wall", items, new Vector3(2.5f, 1.5f, 0f), new Vector3(0.2f, 3f, 4f));
 

@@ -19,7 +19,7 @@ namespace Host.Scenes
         private static ShopUnlockableItem _shredderUnlock;
 
         /// <summary>The shredder's unlock in the shop's catalogue.</summary>
-        internal static ShopUnlockableItem ShredderUnlock => _shredderUnlock ??= Unlock("Shredder", 5);
+        internal static ShopUnlockableItem ShredderUnlock => _shredderUnlock ??= Unlock("Shredder", 3);
 
         internal static ShopUnlockableItem Unlock(string name, int cost)
         {
@@ -93,11 +93,14 @@ namespace Host.Scenes
             Host.Build.Add<BoxCollider>(shredder).size = new Vector3(1.5f, 1f, 1.5f);
 
             Transform model = Host.Build.Object("ShredderModel", shredder.transform).transform;
+            // While the shredder is locked, its tarpaulin covers it, so nothing falls in.
+            GameObject tarpaulin = Host.Build.Object("ShredderTarpaulin", model);
+            Host.Build.Add<BoxCollider>(tarpaulin).size = new Vector3(1.6f, 1.2f, 1.6f);
             var visual = Host.Build.Add<ShredderVisual>(model.gameObject,
                 ("_unlockableItem", ShredderUnlock),
                 ("_animator", new List<Animator> { Host.Build.Add<Animator>("ShredderJaw", model) }),
                 ("_fish", Host.Build.Object("ShredderFish", model)),
-                ("_tarpaulin", Host.Build.Object("ShredderTarpaulin", model)));
+                ("_tarpaulin", tarpaulin));
 
             Host.Build.Add<Shredder>(shredder,
                 ("_audioSource", Host.Build.Add<AudioSource>("ShredderAudio", shredder.transform, ("_playOnAwake", false))),

@@ -11,12 +11,12 @@ namespace Host.Scenes
         internal static readonly Vector3 StationReturnPoint = new Vector3(0.5f, 0f, 0f);
 
         /// <summary>
-        /// The door to the station, south of the ship, and what unloads the station on a client when
-        /// the server says so.
+        /// The door to the station, south of the ship and out of reach from its hull, and what unloads
+        /// the station on a client when the server says so.
         /// </summary>
         static partial void BuildStationEntrance()
         {
-            GameObject entrance = StationScene.Mesh("Entrance", null, new Vector3(0f, 1f, -9f), new Vector3(1.2f, 2f, 0.2f));
+            GameObject entrance = StationScene.Mesh("Entrance", null, new Vector3(0f, 1f, -10f), new Vector3(1.2f, 2f, 0.2f));
             Host.Build.Add<NetworkIdentity>(entrance);
             Host.Build.Add<BoxCollider>(entrance);
             Transform target = Host.Build.Object("EntranceTeleportPoint", entrance.transform).transform;

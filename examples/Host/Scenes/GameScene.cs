@@ -14,11 +14,13 @@ namespace Host.Scenes
         public static void Build()
         {
             Canvas = Host.Build.Add<Canvas>("Canvas", null).transform;
+            // The ship's lever comes before the quota service, so on a lost quota the quota's switch-off
+            // follows the game state's switch-on.
+            BuildShip();
             BuildServices();
             BuildSpace();
             BuildUi();
             BuildItems();
-            BuildShip();
             BuildStationEntrance();
             BuildShop();
         }

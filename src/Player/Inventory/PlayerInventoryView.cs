@@ -76,6 +76,9 @@ namespace Game.Infrastructure.Core.Player.Inventory
             _inputSystem.PlayerThrowStarted += StartThrow;
             _inputSystem.PlayerThrowFinished += ThrowItem;
             _inputSystem.PlayerBackPerformed += CancelThrow;
+
+            // The inventory may have been restored before this subscribed, so the held slot is shown now.
+            AnimateSlot(_playerInventory.Slots[_playerInventory.CurrentSlotIndex]);
         }
         
         private void StartThrow()

@@ -25,6 +25,9 @@ namespace UnityEngine
 
             QuitRequested = true;
             quitting?.Invoke();
+
+            foreach (GameObject root in SceneManagement.SceneManager.AllRootObjects())
+                Runtime.DestroyNow(root);
         }
     }
 

@@ -11,6 +11,11 @@ namespace UnityEngine
         internal bool Awoken;
         internal bool EnableCalled;
         internal bool Started;
+
+        /// <summary>Called once, before Awake, when the object has been built or instantiated with its serialized values.</summary>
+        internal virtual void OnBuilt()
+        {
+        }
     }
 
     internal static class Runtime
@@ -58,6 +63,7 @@ namespace UnityEngine
             if (!behaviour.Awoken)
             {
                 behaviour.Awoken = true;
+                behaviour.OnBuilt();
                 Messages.Send(behaviour, "Awake");
             }
 

@@ -154,6 +154,8 @@ namespace Game.Infrastructure.Networks
             while (!loading.isDone)
                 await UniTask.Yield();
 
+            NetworkServer.SendToAll(new SceneMessage { sceneName = StationScene, sceneOperation = SceneOperation.LoadAdditive });
+
             int seed = UnityEngine.Random.Range(int.MinValue, int.MaxValue);
             await ServiceLocator.G.Get<ISpaceStationGenerator>().GenerateAsync(_repairableCount, seed, destroyCancellationToken);
 
