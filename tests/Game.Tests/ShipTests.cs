@@ -20,7 +20,7 @@ namespace Game.Tests
 
         private static int Count(string text, string part) => Regex.Matches(text, Regex.Escape(part)).Count;
 
-        private static HostRun WithSave(string file, string json)
+        internal static HostRun WithSave(string file, string json)
         {
             var run = new HostRun();
             Directory.CreateDirectory(Path.Combine(run.DataDir, "Saves"));
@@ -95,7 +95,7 @@ namespace Game.Tests
         [Fact]
         public void LockedShredderIsCoveredAndOnceBoughtPaysOnceForAnItemDroppedInAndTakesAPlayersCharge()
         {
-            var run = ShopTests.EarningThreeTickets();
+            var run = WithSave("quota_save.json", ShopTests.TwoDaysBeforeQuota);
             run.Run(Play(HostRun.North, "look Kefir", "hold e 0.1", HostRun.South, "look Shredder", "hold g 0.3", "wait 1", ShopTests.EarnThreeTickets,
                 "look ShopNext", "hold e 0.4", "look ShopBuy", "hold e 0.4", "look Kefir(Clone)", "hold e 0.1", "look Shredder", "hold g 0.5",
                 "wait 1", "screen", "look Shredder", "hold w 1", "screen"));

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -9,17 +8,12 @@ namespace Game.Tests
         private static readonly string[] ToGame = { "click HostButton", "wait 0.1", "click ReadyButton", "wait 0.1", "click StartGameButton", "wait 0.2" };
         private static readonly string[] Fly = { "look Lever", "hold e 0.6", "wait 6" };
 
+        /// <summary>The quota save of a crew two days before its deposit.</summary>
+        internal const string TwoDaysBeforeQuota = "{\"_quotaNumber\":0,\"_remainingDays\":2}";
+
         /// <summary>Two flights repairing the start room ($150 each): three tickets at the deposit, for a crew saved two days before it.</summary>
         internal static readonly string[] EarnThreeTickets = Enumerable.Repeat(Fly.Concat(RepairableTests.RepairStartRoom())
             .Concat(new[] { "look Lever", "hold e 0.6", "wait 15.2" }), 2).SelectMany(s => s).ToArray();
-
-        internal static HostRun EarningThreeTickets()
-        {
-            var run = new HostRun();
-            Directory.CreateDirectory(Path.Combine(run.DataDir, "Saves"));
-            File.WriteAllText(Path.Combine(run.DataDir, "Saves/quota_save.json"), "{\"_quotaNumber\":0,\"_remainingDays\":2}");
-            return run;
-        }
 
         private static string[] Press(string button, int times = 1) =>
             new[] { "look " + button }.Concat(Enumerable.Repeat("hold e 0.4", times)).ToArray();
@@ -47,7 +41,7 @@ namespace Game.Tests
         [Fact]
         public void TicketsFromMetQuotaUnlockPrinterOnceAndItPrintsBoughtItemAfterPrintTime()
         {
-            var run = EarningThreeTickets();
+            var run = ShipTests.WithSave("quota_save.json", TwoDaysBeforeQuota);
             run.Run(Play(EarnThreeTickets, new[] { "look Printer", "hold w 0.3" }, Press("ShopBuy", 2), new[] { "look PrinterTarpaulin" }, Press("ShopNext", 2), Press("ShopBuy"),
                 new[] { "wait 2.8", "look Battery(Clone)", "wait 0.4", "look Battery(Clone)", "hold e 0.1", "screen" }));
             string afterDeposit = run.Output.Split("Generated 3 tickets from surplus of 150")[1];
