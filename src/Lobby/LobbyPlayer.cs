@@ -64,12 +64,14 @@ namespace Game.Infrastructure.Core.Lobby
         [Command]
         private void CmdUpdatePlayerData(LobbyPlayerData lobbyPlayer)
         {
+            if (lobbyPlayer.Id.ToString() != GameNetworkManager.SteamIdOf(connectionToClient)) return;
             ServiceLocator.G.Get<ILobbyPlayersService>().UpdatePlayerData(lobbyPlayer);
         }
         
         [Command]
         private void CmdAddPlayerData(LobbyPlayerData lobbyPlayer)
         {
+            if (lobbyPlayer.Id.ToString() != GameNetworkManager.SteamIdOf(connectionToClient)) return;
             _playerId = lobbyPlayer.Id;
             ServiceLocator.G.Get<ILobbyPlayersService>().RegisterPlayer(lobbyPlayer);
         }

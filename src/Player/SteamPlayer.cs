@@ -7,6 +7,7 @@ using Game.Infrastructure.Core.Player.Movement;
 using Game.Infrastructure.Core.Player.Triggers.Gravity;
 using Game.Infrastructure.Core.Services.GamePlayers;
 using Game.Infrastructure.Injection;
+using Game.Infrastructure.Networks;
 using Game.Infrastructure.Steamworks;
 using Mirror;
 using UnityEngine;
@@ -118,7 +119,8 @@ namespace Game.Infrastructure.Core.Player
         [Command]
         public void CmdKickPlayer(string steamId)
         {
-            if (!NetworkServer.active) return;
+            // Only the host's own player may kick.
+            if (!NetworkServer.active || connectionToClient != NetworkServer.localConnection) return;
             ServiceLocator.G.Get<IGamePlayersService>().KickPlayer(steamId);
         }
 
@@ -131,6 +133,7 @@ namespace Game.Infrastructure.Core.Player
         [Command]
         private void CmdSetSteamId(string steamId)
         {
+            if (steamId != GameNetworkManager.SteamIdOf(connectionToClient)) return;
             _steamId = steamId;
             _saves.Load();
         }
@@ -138,6 +141,7 @@ namespace Game.Infrastructure.Core.Player
         [Command]
         private void CmdAddPlayer(string steamId)
         {
+            if (steamId != GameNetworkManager.SteamIdOf(connectionToClient)) return;
             ServiceLocator.G.Get<IGamePlayersService>().AddPlayer(steamId);
         }
 

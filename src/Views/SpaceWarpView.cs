@@ -49,8 +49,9 @@ namespace Game.Infrastructure.Core.Views
             {
                 _warpEffect.Play();
                 
-                // Starting from the current value lets a fade-in resume where a fade-out stopped.
-                float amount = _warpEffect.GetFloat(WarpAmountKey);
+                // Starting from the current value lets a fade-in resume where a fade-out stopped; the
+                // effect holds the amount times the multiplier.
+                float amount = _warpEffect.GetFloat(WarpAmountKey) / _effectMultiplier;
 
                 while (amount < 1 && _warpActive)
                 {
@@ -67,13 +68,13 @@ namespace Game.Infrastructure.Core.Views
             }
             else
             {
-                float amount = _warpEffect.GetFloat(WarpAmountKey);
+                float amount = _warpEffect.GetFloat(WarpAmountKey) / _effectMultiplier;
                 
                 while (amount > 0)
                 {
                     amount -= _rate * Time.deltaTime;
                     
-                    _warpEffect.SetFloat(WarpAmountKey, amount);
+                    _warpEffect.SetFloat(WarpAmountKey, amount * _effectMultiplier);
                     _cylinderRenderers.ForEach(r => r.material.SetFloat(ActiveCylinderKey, amount));
                     yield return null;
                 }

@@ -1,4 +1,4 @@
-// Stand-in for the Steamworks enums the game uses (ELobbyType, EResult).
+// Stand-in for the Steamworks enums the game uses (ELobbyType, EResult, EChatRoomEnterResponse).
 namespace Steamworks
 {
     public enum ELobbyType
@@ -9,5 +9,10 @@ namespace Steamworks
     public enum EResult
     {
         k_EResultOK = 1,
+    }
+
+    public enum EChatRoomEnterResponse
+    {
+        k_EChatRoomEnterResponseSuccess = 1,
     }
 }

@@ -32,6 +32,7 @@ namespace Game.Tests
             string output = Play("north", "aim Battery", "screen", "hold e 0.1", "screen", "take Kefir", "screen", "look Battery",
                 "press 2", "take Kefir", "screen");
             string[] screens = output.Split("== screen");
+            string stuckGumTaken = Play("north", "take Gum", "south", "aim Wall", "hold g 1", "wait 1", "take Gum(Clone)", "screen").Split("== screen")[1];
 
             Assert.Contains("text InteractionHint: Pick Up", screens[1]);
             Assert.Contains("[Audio] Battery plays pickup", output);
@@ -42,6 +43,8 @@ namespace Game.Tests
             Assert.Contains("slot 2: Kefir {\"IsConsumed\":false}", screens[4]);
             Assert.Contains("image Slot2Selected", screens[4]);
             Assert.DoesNotContain("image Slot1Selected", screens[4]);
+            // The gum's reset to Default reaches the slot through the pick-up sound after it.
+            Assert.Contains("slot 1: Gum {\"State\":0,", stuckGumTaken);
         }
 
         [Fact]

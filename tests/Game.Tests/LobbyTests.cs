@@ -93,12 +93,14 @@ namespace Game.Tests
         [Fact]
         public void SkinChoicesStepWithinBoundsAndAreSavedAndLoaded()
         {
-            var first = new HostRun().Run("click HostButton", "wait 0.1", "click HeadColorNext", "click HeadPrev", "click HeadNext", "click HeadNext",
-                "click HeadNext", "click HeadNext", "click BodyColorNext", "screen", "quit");
+            var first = new HostRun().Run("click HostButton", "wait 0.1", "click HeadColorNext", "click HeadColorNext", "click HeadColorNext",
+                "click HeadPrev", "click HeadNext", "click HeadNext", "click HeadNext", "click HeadNext", "click BodyColorNext", "click BodyColorNext",
+                "click BodyColorNext", "screen", "quit");
 
-            Assert.Equal("{\"Head\":2,\"HeadColor\":1,\"BodyColorMain\":1}", first.File("Saves/skin_save.json"));
-            Assert.Contains("swatch HeadMesh2: (1.00, 1.00, 0.25, 0.25)", first.Output);
-            Assert.Contains("swatch BodyMesh: (1.00, 1.00, 0.25, 0.25)", first.Output);
+            // Colour 3 is the last cell of the atlas's first row.
+            Assert.Equal("{\"Head\":2,\"HeadColor\":3,\"BodyColorMain\":3}", first.File("Saves/skin_save.json"));
+            Assert.Contains("swatch HeadMesh2: (1.00, 1.00, 0.75, 0.25)", first.Output);
+            Assert.Contains("swatch BodyMesh: (1.00, 1.00, 0.75, 0.25)", first.Output);
 
             var second = new HostRun();
             Directory.CreateDirectory(Path.Combine(second.DataDir, "Saves"));
@@ -106,7 +108,7 @@ namespace Game.Tests
             second.Run("click HostButton", "wait 0.1", "screen");
 
             Assert.Contains("text HeadChoice2Label: Head 3", second.Output);
-            Assert.Contains("text BodyColorChoice1Label: BodyColor 2", second.Output);
+            Assert.Contains("text BodyColorChoice3Label: BodyColor 4", second.Output);
         }
     }
 }

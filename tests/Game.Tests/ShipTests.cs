@@ -147,7 +147,7 @@ namespace Game.Tests
         [Fact]
         public void WarpShowsInsideTheShipAndPlaysWithCameraShakeWhileFlyingAndLightReachesShaders()
         {
-            var run = new HostRun().Run(Play("screen", "look Lever", "hold e 0.6", "wait 1", "screen", "wait 5", "hold e 0.6",
+            var run = new HostRun().Run(Play("screen", "look Lever", "hold e 0.6", "wait 1", "screen", "wait 7", "screen", "hold e 0.6",
                 Outside, "screen", "hold s 1", "wait 7.5", "screen"));
             string[] screens = Screens(run);
 
@@ -156,9 +156,11 @@ namespace Game.Tests
             Assert.DoesNotContain("effect WarpEffect", screens[0]);
             Assert.Matches(@"shake PlayerCamera: amplitude [1-9]", screens[1]);
             Assert.Contains("effect WarpEffect: playing", screens[1]);
-            Assert.DoesNotContain("image WarpTunnel", screens[2]);
-            Assert.Contains("image WarpTunnel", screens[3]);
-            Assert.Contains("effect WarpEffect: playing", screens[3]);
+            // Arrived, the warp fades out from its full amount in 2 s.
+            Assert.DoesNotContain("effect WarpEffect", screens[2]);
+            Assert.DoesNotContain("image WarpTunnel", screens[3]);
+            Assert.Contains("image WarpTunnel", screens[4]);
+            Assert.Contains("effect WarpEffect: playing", screens[4]);
         }
     }
 }

@@ -51,7 +51,7 @@ namespace Host.Scenes
             var warpView = Host.Build.Add<SpaceWarpView>(warp.gameObject,
                 ("_warpEffect", Host.Build.Add<VisualEffect>("WarpEffect", warp)),
                 ("_cylinderRenderers", new List<MeshRenderer> { ItemAssets.Box("WarpCylinder", warp, Vector3.one, false).GetComponent<MeshRenderer>() }),
-                ("_rate", 0.5f), ("_effectMultiplier", 1f));
+                ("_rate", 0.5f), ("_effectMultiplier", 2f));
             GameObject inside = Host.Build.Object("WarpInside", view, false);
             Host.Build.Add<Image>("WarpTunnel", inside.transform);
             Host.Build.Add<ShipSpaceWarpView>(ship, ("_warp", inside));

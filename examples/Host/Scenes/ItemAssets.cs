@@ -97,8 +97,8 @@ namespace Host.Scenes
             ItemData gum = Data("Gum", new GumData(), "", 0f, false, GumModel);
             gum.CollideActions.Add(new GumStickOnCollisionAction());
             gum.CollideActions.Add(With(new PlaySoundOnCollisionAction(), ("_soundName", "stick")));
-            // After the pick-up sound: the last interact action's result is what the inventory keeps.
-            gum.InteractActions.Add(new GumInteractAction());
+            // Before the pick-up sound, which hands the gum's reset state on to the inventory.
+            gum.InteractActions.Insert(0, new GumInteractAction());
 
             ItemData patch = Data("Patch", null, "", 0f, true, PlainModel(new Vector3(0.3f, 0.02f, 0.3f)));
             patch.UseActions.Add(new RepairTargetUseAction());

@@ -16,7 +16,7 @@ namespace Game.Infrastructure.Core.Interactions.World
         public bool IsUsable => false;
         public GameObject GameObject => gameObject;
         public float HoldTime => 0f;
-        public byte[] State => _itemState;
+        public byte[] State => _interactState ?? _itemState;
         public ItemVisuals Visuals => _visuals;
         public Collider Collider { get; private set; }
         
@@ -26,6 +26,8 @@ namespace Game.Infrastructure.Core.Interactions.World
         
         [SyncVar(hook = nameof(OnItemStateChanged))]
         private byte[] _itemState;
+        // The state an interact action reads: the previous action's result during Interact.
+        private byte[] _interactState;
         
         private Rigidbody _throwRigidbody;
         private bool _initialized;
@@ -96,8 +98,11 @@ namespace Game.Infrastructure.Core.Interactions.World
             {
                 foreach (var action in ItemData.InteractActions)
                 {
+                    _interactState = state;
                     state = action.OnInteractHandler(player, this);
                 }
+
+                _interactState = null;
             }
             
             // The world object is destroyed only when the inventory accepts the item, so a full

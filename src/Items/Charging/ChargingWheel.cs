@@ -43,6 +43,14 @@ namespace Game.Infrastructure.Core.Items.Charging
             }
         }
 
+        [ServerCallback]
+        private void Update()
+        {
+            // A rider whose connection left without dismounting is gone, and the wheel is free again.
+            if (_isOccupied && _currentPlayer == null)
+                _isOccupied = false;
+        }
+
         [Server]
         private void MountPlayer(SteamPlayer player)
         {

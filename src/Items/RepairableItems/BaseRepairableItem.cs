@@ -17,6 +17,8 @@ namespace Game.Infrastructure.Core.Items.RepairableItems
     /// </summary>
     public abstract class BaseRepairableItem : NetworkBehaviour, IItemReceiver
     {
+        private static readonly Random AnchorRandom = new();
+
         [SerializeField] private int _reward;
         [SerializeField] private AcceptedItemConfig[] _acceptedItems;
         [SerializeField] private List<NetworkIdentity> _generationItems;
@@ -85,8 +87,9 @@ namespace Game.Infrastructure.Core.Items.RepairableItems
         public void GenerateItems(List<Transform> itemAnchors)
         {
             // Random start anchor, then items are placed round-robin; three items on two anchors
-            // starting at 1 land on 1, 0, 1.
-            int anchorIndex = new Random().Next(0, itemAnchors.Count);
+            // starting at 1 land on 1, 0, 1. One generator for all, since ones made in the same
+            // tick would start alike.
+            int anchorIndex = AnchorRandom.Next(0, itemAnchors.Count);
             GameNetworkManager networkManager = NetworkManager.singleton as GameNetworkManager;
             
             foreach (NetworkIdentity item in _generationItems)

@@ -62,7 +62,7 @@ namespace Game.Infrastructure.Core.Lobby.SkinCustomization
                 var mat = new MaterialPropertyBlock();
                 
                 fishHeadRenderer.GetPropertyBlock(mat);
-                mat.SetVector(MainTextSt, new Vector4(1, 1, 0.25f * _skinData.HeadColor % 1, 0.25f + 0.25f * Mathf.RoundToInt(_skinData.HeadColor * 0.25f)));
+                mat.SetVector(MainTextSt, new Vector4(1, 1, 0.25f * _skinData.HeadColor % 1, 0.25f + 0.25f * Mathf.FloorToInt(_skinData.HeadColor * 0.25f)));
                 
                 fishHeadRenderer.SetPropertyBlock(mat);
             }
@@ -77,7 +77,7 @@ namespace Game.Infrastructure.Core.Lobby.SkinCustomization
                 var mat = new MaterialPropertyBlock();
                 
                 fishHeadRenderer.GetPropertyBlock(mat);
-                mat.SetVector(MainTextSt, new Vector4(1, 1, 0.25f * _skinData.BodyColorMain % 1, 0.25f + 0.25f * Mathf.RoundToInt(_skinData.BodyColorMain * 0.25f)));
+                mat.SetVector(MainTextSt, new Vector4(1, 1, 0.25f * _skinData.BodyColorMain % 1, 0.25f + 0.25f * Mathf.FloorToInt(_skinData.BodyColorMain * 0.25f)));
                 
                 fishHeadRenderer.SetPropertyBlock(mat);
             }

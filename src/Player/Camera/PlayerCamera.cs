@@ -235,10 +235,9 @@ namespace Game.Infrastructure.Core.Player.Camera
             _currentCurve = _landingCurve;
             _currentDuration = _landingDuration;
 
-            // Landings slower than the threshold get no tilt. With the default threshold of -2, a
-            // non-negative absolute value is never below it, so the threshold must be positive for
-            // this to take effect.
-            if (Mathf.Abs(context.LandingSpeed) < _landingSpeedThreshold)
+            // Landings slower than the threshold get no tilt; the threshold counts by its size, so
+            // the default of -2 works as 2.
+            if (Mathf.Abs(context.LandingSpeed) < Mathf.Abs(_landingSpeedThreshold))
             {
                 _currentCurve = null;
                 _currentAngle = 0f;

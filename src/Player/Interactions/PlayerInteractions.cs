@@ -109,9 +109,12 @@ namespace Game.Infrastructure.Core.Player.Interactions
             if (targetIdentity == null) 
                 return;
 
+            // Which of the identity's interactables is aimed at, so the server takes that one.
+            int index = Array.IndexOf(targetIdentity.GetComponentsInChildren<IInteractable>(), interactable);
+
             if (interactable.HoldTime <= 0f)
             {
-                CmdInteract(targetIdentity);
+                CmdInteract(targetIdentity, index);
                 _isHoldingInteract = false; 
                 return;
             }
@@ -121,7 +124,7 @@ namespace Game.Infrastructure.Core.Player.Interactions
 
             if (_currentHoldTime >= interactable.HoldTime)
             {
-                CmdInteract(targetIdentity);
+                CmdInteract(targetIdentity, index);
                 ResetHold();
                 _isHoldingInteract = false;
             }
@@ -136,23 +139,25 @@ namespace Game.Infrastructure.Core.Player.Interactions
         }
 
         [Command]
-        private void CmdInteract(NetworkIdentity targetIdentity)
+        private void CmdInteract(NetworkIdentity targetIdentity, int index)
         {
-            if (IsValidInteraction(targetIdentity))
+            if (IsValidInteraction(targetIdentity, index))
             {
-                var interactable = targetIdentity.GetComponentInChildren<IInteractable>();
+                var interactable = targetIdentity.GetComponentsInChildren<IInteractable>()[index];
                 interactable.Interact(GetComponent<SteamPlayer>());
                 Interacted?.Invoke();
             }
         }
 
         [Server]
-        private bool IsValidInteraction(NetworkIdentity targetIdentity)
+        private bool IsValidInteraction(NetworkIdentity targetIdentity, int index)
         {
             if (targetIdentity == null) return false;
 
-            var interactable = targetIdentity.GetComponentInChildren<IInteractable>();
-            if (interactable == null) return false;
+            var interactables = targetIdentity.GetComponentsInChildren<IInteractable>();
+            if (index < 0 || index >= interactables.Length) return false;
+
+            var interactable = interactables[index];
 
             var dist = Vector3.Distance(_playerCamera.position, interactable.GameObject.transform.position);
             return dist <= _interactRange + 1f;

@@ -31,6 +31,8 @@ namespace Game.Infrastructure.Core.Player.Inventory
         private bool _isUsing;
         private float _currentHoldTime;
         private NetworkBehaviour _currentHoldTarget;
+        // Server side: when the current use started, or -1 while none is active.
+        private float _useStartTime = -1f;
 
         private readonly ReactiveProperty<float> _useHoldProgress = new();
         public ReadOnlyReactiveProperty<float> UseHoldProgress => _useHoldProgress;
@@ -178,7 +180,7 @@ namespace Game.Infrastructure.Core.Player.Inventory
         private void Update()
         {
             if (!NetworkClient.active) return;
-            if (!isLocalPlayer || !enabled) return;
+            if (!isLocalPlayer || !_enabled) return;
 
             UpdateCurrentItemData();
             var target = FindActionObject();
@@ -280,6 +282,8 @@ namespace Game.Infrastructure.Core.Player.Inventory
                 return;
             }
 
+            _useStartTime = Time.time;
+
             if (_currentItemData?.UseActions != null)
             {
                 foreach (var action in _currentItemData.UseActions)
@@ -345,6 +349,7 @@ namespace Game.Infrastructure.Core.Player.Inventory
         {
             _currentItemData?.UseActions?.ForEach(action => action.StopUse(_steamPlayer, targetComponent));
             _currentItemData = null;
+            _useStartTime = -1f;
         }
 
         [Command]
@@ -362,6 +367,12 @@ namespace Game.Infrastructure.Core.Player.Inventory
                 ServerCancelUseItem(targetComponent);
                 return;
             }
+
+            // Completes once per started use, when its hold time has passed on the server too; one
+            // frame is allowed, as the client also counts the frame its use started in.
+            float holdTime = GetCurrentTargetHoldTime(GetValidReceiver(targetComponent));
+            if (_useStartTime < 0f || Time.time - _useStartTime < holdTime - Time.deltaTime) return;
+            _useStartTime = -1f;
 
             if (_currentItemData?.UseActions != null)
             {

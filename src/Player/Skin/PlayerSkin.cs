@@ -82,10 +82,10 @@ namespace Game.Infrastructure.Core.Player.Skin
                 headCloth.GetPropertyBlock(materialPropertyBlock);
 
                 // Shifts the texture to pick a colour cell. For HeadColor 5 the x offset is 1.25 %
-                // 1 = 0.25, and the y offset is 0.25 + 0.25 * RoundToInt(1.25) = 0.5.
+                // 1 = 0.25, and the y offset is 0.25 + 0.25 * FloorToInt(1.25) = 0.5.
                 materialPropertyBlock.SetVector(MainTextSt,
                     new Vector4(1f, 1f, 0.25f * skinData.HeadColor % 1f,
-                        0.25f + 0.25f * Mathf.RoundToInt(skinData.HeadColor * 0.25f)));
+                        0.25f + 0.25f * Mathf.FloorToInt(skinData.HeadColor * 0.25f)));
 
                 headCloth.SetPropertyBlock(materialPropertyBlock);
             }
@@ -97,7 +97,7 @@ namespace Game.Infrastructure.Core.Player.Skin
 
                 materialPropertyBlock.SetVector(MainTextSt,
                     new Vector4(1f, 1f, 0.25f * _skinData.BodyColorMain % 1f,
-                        0.25f + 0.25f * Mathf.RoundToInt(_skinData.BodyColorMain * 0.25f)));
+                        0.25f + 0.25f * Mathf.FloorToInt(_skinData.BodyColorMain * 0.25f)));
 
                 bodyCloth.SetPropertyBlock(materialPropertyBlock);
             }

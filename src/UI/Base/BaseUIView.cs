@@ -46,6 +46,8 @@ namespace Game.Infrastructure.Core.UI.Base
         protected virtual void OnDestroy()
         {
             _backButton.onClick.RemoveListener(OnBackButtonPressed);
+            // Destroyed while shown, the back input handler goes too.
+            ServiceLocator.G.Get<IInputSystem>().UIBackPerformed -= OnBackButtonPressed;
         }
     }
 }

@@ -181,6 +181,12 @@ namespace Game.Infrastructure.Core.UI.Lobby
 
         private void OnDestroy()
         {
+            // The service handlers go even after the client has stopped, e.g. once the lobby is
+            // left.
+            _playersService.PlayerConnected -= OnPlayerAdded;
+            _playersService.PlayerDisconnected -= OnPlayerRemoved;
+            _playersService.PlayerDataChanged -= OnPlayerChanged;
+
             if(!NetworkClient.active)
             {
                 return;
@@ -189,10 +195,6 @@ namespace Game.Infrastructure.Core.UI.Lobby
             _inviteFriendsButton.onClick.RemoveListener(OnInviteFriendsButtonClick);
             _notReadyButton.onClick.RemoveListener( OnNotReadyButtonClick);
             _readyButton.onClick.RemoveListener(OnReadyButtonClick);
-            
-            _playersService.PlayerConnected -= OnPlayerAdded;
-            _playersService.PlayerDisconnected -= OnPlayerRemoved;
-            _playersService.PlayerDataChanged -= OnPlayerChanged;
         }
     }
 }

@@ -92,6 +92,11 @@ namespace Game.Infrastructure.Core.UI.Player
         {
             SteamPlayer.LocalPlayerSpawned -= Subscribe;
             SteamPlayer.LocalPlayerDestroyed -= Unsubscribe;
+
+            // Destroyed while the local player lives, the player's handlers go here.
+            _playerSubscription?.Dispose();
+            if (SteamPlayer.Instance != null)
+                SteamPlayer.Instance.SpectatingChanged -= OnSpectatingChanged;
         }
     }
 }

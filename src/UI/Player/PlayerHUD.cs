@@ -45,6 +45,7 @@ namespace Game.Infrastructure.Core.UI.Player
         private IDisposable _staminaSubscription;
 
         private Coroutine _attentionRoutine;
+        private Sequence _attentionSequence;
 
         private float _targetStaminaAlpha;
 
@@ -135,10 +136,11 @@ namespace Game.Infrastructure.Core.UI.Player
                 return;
             }
 
-            // A new countdown replaces any one already running.
+            // A new countdown replaces any one already running, and its blink.
             if (_attentionRoutine != null)
             {
                 StopCoroutine(_attentionRoutine);
+                _attentionSequence?.Kill();
             }
 
             _attentionRoutine = StartCoroutine(AttentionRoutine(time));
@@ -158,14 +160,15 @@ namespace Game.Infrastructure.Core.UI.Player
         }
 
         /// <summary>
-        /// Stopping the coroutine here leaves its loop tween uncleared, so the panel is hidden
-        /// directly.
+        /// Stopping the coroutine here skips its end, so its loop tween is killed and the panel is
+        /// hidden directly.
         /// </summary>
         private void OnDisable()
         {
             if (_attentionRoutine != null)
             {
                 StopCoroutine(_attentionRoutine);
+                _attentionSequence?.Kill();
             }
 
             _attentionPanel.gameObject.SetActive(false);
@@ -176,7 +179,7 @@ namespace Game.Infrastructure.Core.UI.Player
             _attentionPanel.gameObject.SetActive(true);
             var timer = time;
 
-            Sequence sequence = DOTween.Sequence();
+            Sequence sequence = _attentionSequence = DOTween.Sequence();
             // Blinks the panel endlessly, fading out over 1 s and back in, until killed after the
             // countdown.
             sequence.Append(_attentionPanel.DOFade(0f, 1f).SetEase(Ease.InQuad)).SetLoops(-1, LoopType.Yoyo);
@@ -255,6 +258,20 @@ namespace Game.Infrastructure.Core.UI.Player
 
             _moneySubscription?.Dispose();
             _staminaSubscription?.Dispose();
+
+            // Destroyed before the local player, Unsubscribe never runs, so its handlers go here.
+            if (_quotaService != null)
+            {
+                _quotaService.ClientLose -= OnLose;
+                _quotaService.ClientExpired -= OnExpired;
+            }
+
+            if (SteamPlayer.Instance != null)
+            {
+                SteamPlayer.Instance.SpectatingChanged -= OnSpectatingChanged;
+                if (SteamPlayer.Instance.TryGetComponent(out PlayerCharge playerCharge))
+                    playerCharge.ClientChargeChanged -= OnHealthChanged;
+            }
         }
     }
 }

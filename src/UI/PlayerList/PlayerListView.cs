@@ -58,5 +58,12 @@ namespace Game.Infrastructure.Core.UI.PlayerList
                 _playerList.Remove(steamId);
             }
         }
+
+        private void OnDestroy()
+        {
+            if (_gamePlayersService == null) return;
+            _gamePlayersService.Players.OnAdd -= AddPlayer;
+            _gamePlayersService.Players.OnRemove -= RemovePlayer;
+        }
     }
 }

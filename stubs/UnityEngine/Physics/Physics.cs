@@ -20,9 +20,9 @@ namespace UnityEngine
         {
         }
 
-        /// <summary>Whether any collider overlaps the capsule between the centres of its end spheres.</summary>
-        public static bool CheckCapsule(Vector3 start, Vector3 end, float radius, int layerMask = DefaultRaycastLayers,
+        /// <summary>The colliders that overlap the capsule between the centres of its end spheres.</summary>
+        public static Collider[] OverlapCapsule(Vector3 point0, Vector3 point1, float radius, int layerMask = DefaultRaycastLayers,
             QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
-            PhysicsWorld.Default.Overlap(Shape.Capsule(start, end, radius), layerMask, queryTriggerInteraction).Count > 0;
+            PhysicsWorld.Default.Overlap(Shape.Capsule(point0, point1, radius), layerMask, queryTriggerInteraction).ToArray();
     }
 }

@@ -11,6 +11,7 @@ namespace Game.Infrastructure.Injection
     {
         private static ProjectContext _instance;
         [SerializeField] private List<MonoInstaller> _installers;
+        private bool _installed;
         public static ProjectContext Instance => _instance;
 
         private void Awake()
@@ -29,10 +30,14 @@ namespace Game.Infrastructure.Injection
         }
 
         /// <summary>
-        /// SceneContext calls this after instantiating the prefab; Awake does not call it.
+        /// SceneContext calls this after instantiating the prefab, or for one placed in the scene;
+        /// Awake does not call it. Only the first call installs.
         /// </summary>
         public void Install()
         {
+            if (_installed) return;
+            _installed = true;
+
             foreach (var installer in _installers)
                 installer.InstallBindings();
         }
@@ -42,7 +47,9 @@ namespace Game.Infrastructure.Injection
             foreach (var installer in _installers)
                 installer.Dispose();
 
-            _instance = null;
+            // A copy destroyed by Awake leaves the persistent instance in place.
+            if (_instance == this)
+                _instance = null;
         }
     }
 }

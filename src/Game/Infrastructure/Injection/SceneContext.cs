@@ -25,6 +25,11 @@ namespace Game.Infrastructure.Injection
                     projectContext.name = projectContexts[0].name;
                 }
             }
+            else
+            {
+                // One placed in a scene set the instance in its own Awake and is installed here.
+                ProjectContext.Instance.Install();
+            }
 
             foreach (MonoInstaller installer in _installers)
                 installer.InstallBindings();

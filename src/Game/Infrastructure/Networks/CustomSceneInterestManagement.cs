@@ -190,6 +190,12 @@ namespace Game.Infrastructure.Networks
                         // rebuilds, and X's objects gain it when X rebuilds.
                         _dirtyScenes.Add(lastScene);
                         _dirtyScenes.Add(currentScene);
+
+                        // The main world scenes see each other, so a move into or out of one
+                        // rebuilds them all.
+                        if (IsMainWorldScene(lastScene.name) || IsMainWorldScene(currentScene.name))
+                            foreach (Scene scene in _sceneObjects.Keys)
+                                if (IsMainWorldScene(scene.name)) _dirtyScenes.Add(scene);
                         
                         // remove the object from the old scene.
                         if (_sceneObjects.TryGetValue(lastScene, out var oldObjects))

@@ -87,6 +87,10 @@ namespace Game.Infrastructure.Networks
             return File.Exists(path) ? File.ReadAllText(path) : string.Empty;
         }
 
+        /// <summary>The Steam id behind a connection: its address, or the local user's own for the host.</summary>
+        public static string SteamIdOf(NetworkConnectionToClient conn) =>
+            conn == NetworkServer.localConnection ? global::Steamworks.SteamUser.GetSteamID().ToString() : conn.address;
+
         [Server]
         public void KickPlayer(string steamId)
         {

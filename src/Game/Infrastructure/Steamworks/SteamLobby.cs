@@ -89,6 +89,9 @@ namespace Game.Infrastructure.Steamworks {
         }
         
         private void OnLobbyEntered(LobbyEnter_t callback) {
+            // A failed join (the lobby is full or gone) starts nothing and is not kept.
+            if (callback.m_EChatRoomEnterResponse != (uint)EChatRoomEnterResponse.k_EChatRoomEnterResponseSuccess) return;
+
             // The lobby creator also gets this callback. Its server is already running, so it must
             // not start a second client.
             if (NetworkServer.active) return;

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Game.Infrastructure.Core.Player.PlayerMovementStrategies.Configs;
 using UnityEngine;
 
@@ -123,8 +124,10 @@ namespace Game.Infrastructure.Core.Player.Movement.States
             Vector3 target = transform.position + context.OriginalCenter - Vector3.up *
                              (context.OriginalHeight / 2 - radius);
 
-            // Triggers are ignored, so only solid geometry keeps the player crouched.
-            bool canUncrouch = !Physics.CheckCapsule(origin, target, radius, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore);
+            // Triggers are ignored, so only solid geometry keeps the player crouched; the player's
+            // own controller, on whatever layer, is none.
+            bool canUncrouch = Physics.OverlapCapsule(origin, target, radius, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore)
+                .All(c => c == context.CharacterController);
 
             return canUncrouch;
         }

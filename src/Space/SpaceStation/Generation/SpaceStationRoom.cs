@@ -24,6 +24,8 @@ namespace Game.Infrastructure.Core.Space.SpaceStation.Generation
         /// </summary>
         private const float Padding = 0.01f;
 
+        private static readonly System.Random AnchorRandom = new();
+
         [field: SerializeField] public bool IsHallway { get; private set; }
         
         [SerializeField] private List<SpaceStationRoomAnchor> _anchors = new();
@@ -222,9 +224,9 @@ namespace Game.Infrastructure.Core.Space.SpaceStation.Generation
             }
 
             // Uses System.Random rather than UnityEngine.Random, so this pick does not advance
-            // Unity's random state.
-            var random = new System.Random();
-            Transform randomAnchor = _repairableAnchors[random.Next(_repairableAnchors.Count)];
+            // Unity's random state; one generator for all rooms, since ones made in the same tick
+            // would pick alike.
+            Transform randomAnchor = _repairableAnchors[AnchorRandom.Next(_repairableAnchors.Count)];
             
             item.transform.position = randomAnchor.transform.position;
             item.transform.rotation = randomAnchor.transform.rotation;

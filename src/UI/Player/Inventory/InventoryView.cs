@@ -129,6 +129,14 @@ namespace Game.Infrastructure.Core.UI.Player.Inventory
         {
             SteamPlayer.LocalPlayerSpawned -= Subscribe;
             SteamPlayer.LocalPlayerDestroyed -= Unsubscribe;
+
+            // Destroyed while the local player lives, the player's handlers go here.
+            if (_playerInventory != null)
+            {
+                _playerInventory.GetComponent<SteamPlayer>().SpectatingChanged -= OnSpectatingChanged;
+                _playerInventory.CurrentSlotChanged -= SelectSlot;
+                _playerInventory.SlotChanged -= SetSlotIcon;
+            }
         }
     }
 }

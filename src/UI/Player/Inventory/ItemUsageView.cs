@@ -69,6 +69,8 @@ namespace Game.Infrastructure.Core.UI.Player.Inventory
         {
             SteamPlayer.LocalPlayerSpawned -= Subscribe;
             SteamPlayer.LocalPlayerDestroyed -= Unsubscribe;
+            // Destroyed while the local player lives, the subscription goes here.
+            _playerSubscription?.Dispose();
         }
     }
 }

@@ -76,6 +76,11 @@ namespace Game.Infrastructure.Core.UI.Player.Inventory
         {
             SteamPlayer.LocalPlayerSpawned -= Subscribe;
             SteamPlayer.LocalPlayerDestroyed -= Unsubscribe;
+
+            // Destroyed while the local player lives, the player's handlers go here.
+            _subscription?.Dispose();
+            if (SteamPlayer.Instance != null)
+                SteamPlayer.Instance.SpectatingChanged -= OnSpectatingChanged;
         }
     }
 }
