@@ -75,14 +75,14 @@ namespace Game.Infrastructure.Core.Player.Animations
             {
                 Vector3 localVelocity = _context.CameraTransform.InverseTransformDirection(_context.Velocity);
                 
-                float xInput = localVelocity.x;
-                float zInput = localVelocity.z;
+                float localX = localVelocity.x;
+                float localZ = localVelocity.z;
 
-                if (Mathf.Abs(xInput) > 0.1f || Mathf.Abs(zInput) > 0.1f)
+                if (Mathf.Abs(localX) > 0.1f || Mathf.Abs(localZ) > 0.1f)
                 {
-                    Vector2 normalizedInput = new Vector2(xInput, zInput).normalized;
-                    _lastZeroGX = normalizedInput.x;
-                    _lastZeroGZ = normalizedInput.y;
+                    Vector2 localDirection = new Vector2(localX, localZ).normalized;
+                    _lastZeroGX = localDirection.x;
+                    _lastZeroGZ = localDirection.y;
                 }
 
                 float dampTime = 0.3f;

@@ -189,9 +189,9 @@ namespace Game.Infrastructure.Core.Player.Camera
             AnimateCurve();
         }
 
-        private void StopAnimations(PlayerMovementContext _)
+        private void StopAnimations(PlayerMovementContext context)
         {
-            StopIdleAnimation(_);
+            StopIdleAnimation(context);
             _currentCurve = null;
             _currentAngle = 0f;
             _currentDuration = 0f;

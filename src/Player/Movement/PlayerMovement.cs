@@ -354,21 +354,21 @@ namespace Game.Infrastructure.Core.Player.Movement
                 _context.CurrentForward = Vector3.RotateTowards(_context.CurrentForward, desiredMoveDir, _context.RotationSpeed / (_context.Velocity.magnitude / _context.Speed) * Time.deltaTime, 0.0f);
             }
 
-            var finalVelocity = _context.Velocity;
+            var horizontalVelocity = _context.Velocity;
             
             // Vertical speed is left out so only horizontal speed is applied along the facing
             // direction.
-            finalVelocity.y = 0;
+            horizontalVelocity.y = 0;
 
             // The character always moves along CurrentForward at its horizontal speed; input
             // changes only where it turns.
-            var extendedSpeed = _context.CurrentForward * finalVelocity.magnitude;
+            var motion = _context.CurrentForward * horizontalVelocity.magnitude;
 
-            extendedSpeed.y = _context.Velocity.y;
+            motion.y = _context.Velocity.y;
 
-            extendedSpeed *= Time.deltaTime;
+            motion *= Time.deltaTime;
 
-            _characterController.Move(extendedSpeed);
+            _characterController.Move(motion);
         }
 
         private Vector3 GetDesiredMovementDirection(Vector3 direction)
@@ -384,8 +384,7 @@ namespace Game.Infrastructure.Core.Player.Movement
             cameraForward.Normalize();
             cameraRight.Normalize();
 
-            Vector3 desiredDirection = (cameraForward * direction.z + cameraRight * direction.x);
-            return desiredDirection;
+            return cameraForward * direction.z + cameraRight * direction.x;
         }
 
         private void OnDestroy()

@@ -126,10 +126,8 @@ namespace Game.Infrastructure.Core.Player.Movement.States
 
             // Triggers are ignored, so only solid geometry keeps the player crouched; the player's
             // own controller, on whatever layer, is none.
-            bool canUncrouch = Physics.OverlapCapsule(origin, target, radius, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore)
+            return Physics.OverlapCapsule(origin, target, radius, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore)
                 .All(c => c == context.CharacterController);
-
-            return canUncrouch;
         }
     }
 }

@@ -20,7 +20,7 @@ namespace Game.Infrastructure.Core.Player.Movement.States
     public class JumpingState : BaseMovementState<JumpingStateSettings>
     {
         private float _jumpStartTime;
-        private bool _hasAppliedJumpForce;
+        private bool _hasCutJumpRise;
 
         /// <summary>
         /// Constructor for the JumpingState class.
@@ -48,15 +48,15 @@ namespace Game.Infrastructure.Core.Player.Movement.States
         public override void Enter(PlayerMovementContext context)
         {
             // These values are read before base.Enter overwrites them with the jump settings.
-            var prevRotationSpeed = context.JumpRotationSpeed;
+            var prevJumpRotationSpeed = context.JumpRotationSpeed;
             var prevSpeed = context.Speed;
 
             base.Enter(context);
             // The jump turns at the JumpRotationSpeed of the state it came from, not the jump
             // settings' own rotation speed.
-            context.RotationSpeed = prevRotationSpeed;
+            context.RotationSpeed = prevJumpRotationSpeed;
             _jumpStartTime = Time.time;
-            _hasAppliedJumpForce = false;
+            _hasCutJumpRise = false;
             // Any current vertical speed is replaced, so a coyote jump while falling still gets
             // the full JumpForce.
             context.Velocity = new Vector3(context.Velocity.x, context.JumpForce, context.Velocity.z);
@@ -87,9 +87,9 @@ namespace Game.Infrastructure.Core.Player.Movement.States
 
             // The rise is cut once, when JumpDuration runs out, which caps jump height whatever
             // the remaining upward speed.
-            if (Time.time - _jumpStartTime > Settings.JumpDuration && !_hasAppliedJumpForce)
+            if (Time.time - _jumpStartTime > Settings.JumpDuration && !_hasCutJumpRise)
             {
-                _hasAppliedJumpForce = true;
+                _hasCutJumpRise = true;
 
                 if (context.Velocity.y > 0)
                 {
