@@ -35,13 +35,11 @@ namespace Game.Infrastructure.Core.Player
         [Server]
         public PlayerData GetData()
         {
-            var data = new PlayerData
+            return new PlayerData
             {
                 SteamId = GetComponent<SteamPlayer>().SteamId,
                 InventorySlots = _inventory.Slots,
             };
-
-            return data;
         }
 
         [Server]

@@ -67,18 +67,18 @@ namespace Game.Infrastructure.Core.Player
                 // shorter way.
                 diffAngle = Mathf.DeltaAngle(0, diffAngle) * Mathf.Deg2Rad;
                 var spring = diffAxis * (diffAngle * _stiffness);
-                var impulse = _angularVelocity * _damping;
-                var acceleration = spring - impulse;
+                var dampingForce = _angularVelocity * _damping;
+                var acceleration = spring - dampingForce;
                 _angularVelocity += acceleration * Time.deltaTime;
                 // The tremble is added straight to the velocity without deltaTime, so it is
                 // frame-rate dependent.
                 _angularVelocity += trembleVelocity;
 
-                var deltaAngle = Quaternion.AngleAxis(
+                var rotationChange = Quaternion.AngleAxis(
                     _angularVelocity.magnitude * Mathf.Rad2Deg * Time.deltaTime,
                     _angularVelocity.normalized
                 );
-                transform.rotation = deltaAngle * currentRotation;
+                transform.rotation = rotationChange * currentRotation;
             }
             else
             {

@@ -31,8 +31,7 @@ namespace Game.Infrastructure.Core.Player.PlayerName
         {
             // Read only on the owning client, because each player's platform name is local to
             // their machine.
-            var name = SteamFriends.GetPersonaName();
-            CmdSetName(name);
+            CmdSetName(SteamFriends.GetPersonaName());
         }
 
         [Command]

@@ -258,8 +258,7 @@ namespace Game.Infrastructure.Core.Player.SpectatorMode
                 return;
             }
 
-            var transform = target.transform;
-            SetCameraTarget(transform);
+            SetCameraTarget(target.transform);
             // Turned off only when following a player, not for the ship.
             _defaultCamera.gameObject.SetActive(false);
             // Death of the watched player triggers an automatic switch.

@@ -42,7 +42,7 @@ namespace MetaVoiceChat.NetProviders.Mirror
             var timestamp      = reader.ReadDouble();
             // Latency is packed into one byte over 0 to 0.2 s. For example, 255 gives 0.2 and 51
             // gives 0.04, in steps of about 0.78 ms.
-            var additionalData = reader.ReadByte() / (float)byte.MaxValue * MaxAdditionalLatency;
+            var additionalLatency = reader.ReadByte() / (float)byte.MaxValue * MaxAdditionalLatency;
             var dataLength     = reader.ReadUShort();
 
             // A zero length carries no payload bytes, so nothing more is read and the frame gets
@@ -50,11 +50,11 @@ namespace MetaVoiceChat.NetProviders.Mirror
             if (dataLength != 0)
             {
                 var data = reader.ReadBytesSegment(dataLength);
-                return new MirrorFrame(index, timestamp, additionalData, data);
+                return new MirrorFrame(index, timestamp, additionalLatency, data);
             }
             else
             {
-                return new MirrorFrame(index, timestamp, additionalData);
+                return new MirrorFrame(index, timestamp, additionalLatency);
             }
         }
     }
