@@ -17,13 +17,13 @@ namespace Game.Infrastructure.Core.Gravity
         private bool _isGrabbed;
 
         private readonly Collider[] _colliders = new Collider[30];
-        private int _forcedZeroGravity;
+        private int _forcedZeroGravityModifiers;
 
         public bool IsAlive() => this != null && gameObject != null;
 
         [Server]
         public void SetForcedZeroGravity(bool enable) =>
-            _forcedZeroGravity = Mathf.Max(0, _forcedZeroGravity + (enable ? 1 : -1));
+            _forcedZeroGravityModifiers = Mathf.Max(0, _forcedZeroGravityModifiers + (enable ? 1 : -1));
 
         [Server]
         public void SetGrabbedVFX(bool enable) => _isGrabbed = enable;
@@ -34,7 +34,7 @@ namespace Game.Infrastructure.Core.Gravity
             if (!TryGetComponent(out Rigidbody body))
                 return;
 
-            body.useGravity = _forcedZeroGravity == 0 && IsInGravityZone();
+            body.useGravity = _forcedZeroGravityModifiers == 0 && IsInGravityZone();
         }
 
         private bool IsInGravityZone()

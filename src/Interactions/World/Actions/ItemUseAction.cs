@@ -19,21 +19,21 @@ namespace Game.Infrastructure.Core.Interactions.World.Actions
         /// <summary>
         /// Called when the player starts using the item.
         /// </summary>
-        public virtual void StartUse(SteamPlayer steamPlayer, [CanBeNull]NetworkBehaviour networkIdentity) { }
+        public virtual void StartUse(SteamPlayer steamPlayer, [CanBeNull]NetworkBehaviour target) { }
 
         /// <summary>
         /// Called when the player stops using the item.
         /// </summary>
-        public virtual void StopUse(SteamPlayer steamPlayer, [CanBeNull]NetworkBehaviour networkIdentity) { }
+        public virtual void StopUse(SteamPlayer steamPlayer, [CanBeNull]NetworkBehaviour target) { }
 
         /// <summary>
         /// Called each frame while the player is using the item.
         /// </summary>
-        public virtual void UpdateUse(SteamPlayer steamPlayer, [CanBeNull]NetworkBehaviour networkIdentity) { }
+        public virtual void UpdateUse(SteamPlayer steamPlayer, [CanBeNull]NetworkBehaviour target) { }
 
         /// <summary>
         /// Called when the item usage has successfully completed.
         /// </summary>
-        public virtual void CompleteUse(SteamPlayer steamPlayer, [CanBeNull]NetworkBehaviour networkIdentity) { }
+        public virtual void CompleteUse(SteamPlayer steamPlayer, [CanBeNull]NetworkBehaviour target) { }
     }
 }

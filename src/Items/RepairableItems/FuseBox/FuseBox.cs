@@ -36,7 +36,7 @@ namespace Game.Infrastructure.Core.Items.RepairableItems.FuseBox
         private float _totalCharge;
         private readonly ReactiveProperty<float> _currentCharge = new();
 
-        public float RewordCharge => _rewordCharge;
+        public float RewardCharge => _rewordCharge;
         public bool DoorOpen => _door.IsOpen;
         public ReadOnlyReactiveProperty<float> CurrentCharge => _currentCharge;
         public bool HasEmptySlots => _physicalSlots is not null && _physicalSlots.Any(slot => slot == null);
@@ -79,10 +79,10 @@ namespace Game.Infrastructure.Core.Items.RepairableItems.FuseBox
             }
             if (slotIndex is -1) return false;
 
-            var position = _batteryPoints[slotIndex];
-            physicalBattery.transform.position = position.position;
-            physicalBattery.transform.rotation = position.rotation;
-            physicalBattery.transform.SetParent(position);
+            var batteryPoint = _batteryPoints[slotIndex];
+            physicalBattery.transform.position = batteryPoint.position;
+            physicalBattery.transform.rotation = batteryPoint.rotation;
+            physicalBattery.transform.SetParent(batteryPoint);
             if (physicalBattery.TryGetComponent(out Rigidbody rb))
             {
                 rb.isKinematic = true;
@@ -98,11 +98,11 @@ namespace Game.Infrastructure.Core.Items.RepairableItems.FuseBox
             var batteryIdentity = physicalBattery.GetComponent<NetworkIdentity>();
             RpcAttachBatteryToSlot(batteryIdentity, slotIndex);
 
-            int jingleIndex = _insertedBatteries.Count;
+            int insertedCount = _insertedBatteries.Count;
             bool isWin = _totalCharge >= _rewordCharge;
-            bool isLose = !isWin && jingleIndex == _maxBatteries;
+            bool isLose = !isWin && insertedCount == _maxBatteries;
 
-            RpcPlayBatterySound(jingleIndex - 1, isLose);
+            RpcPlayBatterySound(insertedCount - 1, isLose);
 
             if (isWin)
             {
@@ -120,7 +120,7 @@ namespace Game.Infrastructure.Core.Items.RepairableItems.FuseBox
         {
             if (batteryIdentity == null) return;
 
-            var position = _batteryPoints[slotIndex];
+            var batteryPoint = _batteryPoints[slotIndex];
             if (batteryIdentity.TryGetComponent(out Rigidbody rb))
             {
                 rb.linearVelocity = Vector3.zero;
@@ -129,7 +129,7 @@ namespace Game.Infrastructure.Core.Items.RepairableItems.FuseBox
                 rb.useGravity = false;
             }
 
-            batteryIdentity.transform.SetParent(position);
+            batteryIdentity.transform.SetParent(batteryPoint);
             batteryIdentity.transform.localPosition = Vector3.zero;
             batteryIdentity.transform.localRotation = Quaternion.identity;
         }

@@ -42,9 +42,9 @@ namespace Game.Infrastructure.Core.Items.RepairableItems.FuseBox
 
         private void UpdateChargeMeshes(float currentCharge)
         {
-            // Charge is clamped to 0..1 of RewordCharge before scaling, so overcharge shows 100
+            // Charge is clamped to 0..1 of RewardCharge before scaling, so overcharge shows 100
             // percent and negative charge shows 0.
-            float percent = Mathf.Clamp01(currentCharge / _fuseBox.RewordCharge) * 100f;
+            float percent = Mathf.Clamp01(currentCharge / _fuseBox.RewardCharge) * 100f;
             
             // Floors to whole lights: with 5 meshes and 59 percent, 2.95 rounds down to 2 lights
             // lit.

@@ -29,7 +29,7 @@ namespace Game.Infrastructure.Core.Interactions.World.Actions.Scanner
         {
             // Without an inventory there is no slot to hold the result, so the scan is dropped
             // silently.
-            if (!steamPlayer.TryGetComponent<PlayerInventory>(out var invemtory))
+            if (!steamPlayer.TryGetComponent<PlayerInventory>(out var inventory))
                 return;
 
             int scannedReward = -1;
@@ -40,10 +40,10 @@ namespace Game.Infrastructure.Core.Interactions.World.Actions.Scanner
 
                 // A RepairPoint is checked first and reports its MainRepairable's reward, so
                 // aiming at a point scores the whole item it belongs to.
-                if (target.TryGetComponent<RepairPoint>(out var rp))
-                    repairable = rp.MainRepairable;
-                else if (target.TryGetComponent<BaseRepairableItem>(out var bri))
-                    repairable = bri;
+                if (target.TryGetComponent<RepairPoint>(out var repairPoint))
+                    repairable = repairPoint.MainRepairable;
+                else if (target.TryGetComponent<BaseRepairableItem>(out var repairableItem))
+                    repairable = repairableItem;
 
                 if (repairable != null)
                     scannedReward = repairable.Reward;
@@ -51,11 +51,11 @@ namespace Game.Infrastructure.Core.Interactions.World.Actions.Scanner
 
             // Reads and rewrites the currently selected slot, so the scanner must still be the
             // active item when the use completes.
-            var scannerData = ItemStateData.Deserialize<ScannerData>(invemtory.Slots[invemtory.CurrentSlotIndex].State);
+            var scannerData = ItemStateData.Deserialize<ScannerData>(inventory.Slots[inventory.CurrentSlotIndex].State);
             scannerData.LastScannedReward = scannedReward;
             // Stores the new state through the inventory so the change is synced rather than
             // edited in place.
-            invemtory.ChangeItemData(scannerData.Serialize());
+            inventory.ChangeItemData(scannerData.Serialize());
         }
     }
 

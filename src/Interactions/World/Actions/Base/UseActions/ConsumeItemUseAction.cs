@@ -26,7 +26,7 @@ namespace Game.Infrastructure.Core.Interactions.World.Actions.Base.UseActions
             return !data.IsConsumed;
         }
         
-        public override void CompleteUse(SteamPlayer steamPlayer, NetworkBehaviour networkIdentity)
+        public override void CompleteUse(SteamPlayer steamPlayer, NetworkBehaviour target)
         {
             if (!steamPlayer.TryGetComponent<PlayerInventory>(out var inventory))
                 return;
