@@ -16,9 +16,7 @@ namespace Game.Infrastructure.Core.UI
             // before the first click.
             _hostButton.onClick.AddListener(() =>
             {
-                ILobby lobby = G.Get<ILobby>();
-                
-                lobby.HostLobby(ELobbyType.k_ELobbyTypeFriendsOnly);
+                G.Get<ILobby>().HostLobby(ELobbyType.k_ELobbyTypeFriendsOnly);
             });
         }
     }

@@ -19,7 +19,7 @@ namespace Game.Infrastructure.Core.UI.Player
         [SerializeField] private RectTransform _hintContainer;
         [SerializeField] private TMP_Text _hintText;
 
-        private PlayerInteractions _interactionView;
+        private PlayerInteractions _playerInteractions;
         private IDisposable _playerSubscription;
 
         private void Start()
@@ -52,11 +52,11 @@ namespace Game.Infrastructure.Core.UI.Player
 
         private void Subscribe(SteamPlayer steamPlayer)
         {
-            if (SteamPlayer.Instance.gameObject.TryGetComponent(out PlayerInteractions interactionView))
+            if (SteamPlayer.Instance.gameObject.TryGetComponent(out PlayerInteractions playerInteractions))
             {
                 Enable();
                 steamPlayer.SpectatingChanged += OnSpectatingChanged;
-                _playerSubscription = interactionView.CurrentHint.Subscribe(hint =>
+                _playerSubscription = playerInteractions.CurrentHint.Subscribe(hint =>
                 {
                     // An empty hint hides the container entirely instead of leaving an empty box.
                     _hintContainer.gameObject.SetActive(hint != string.Empty);

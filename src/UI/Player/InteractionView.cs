@@ -58,11 +58,11 @@ namespace Game.Infrastructure.Core.UI.Player
 
         private void Subscribe(SteamPlayer steamPlayer)
         {
-            if (SteamPlayer.Instance.gameObject.TryGetComponent(out PlayerInteractions interactionView))
+            if (SteamPlayer.Instance.gameObject.TryGetComponent(out PlayerInteractions playerInteractions))
             {
                 Enable();
                 steamPlayer.SpectatingChanged += OnSpectatingChanged;
-                _playerSubscription = interactionView.HoldProgress.Subscribe(progress =>
+                _playerSubscription = playerInteractions.HoldProgress.Subscribe(progress =>
                 {
                     bool shouldShow = progress > 0f;
                     // SetActive is only called when visibility actually changes.
