@@ -41,7 +41,8 @@ public class PlayerInputActions
 
         public PlayerActions()
         {
-            Move = _map.AddAction("Move", InputActionType.Value).AddVector2Composite("w", "s", "a", "d");
+            Move = _map.AddAction("Move", InputActionType.Value);
+            Move.AddCompositeBinding("2DVector").With("Up", "w").With("Down", "s").With("Left", "a").With("Right", "d");
             Attack = _map.AddAction("Attack", InputActionType.Button, "leftButton");
             Interact = _map.AddAction("Interact", InputActionType.Button, "e");
             Jump = _map.AddAction("Jump", InputActionType.Button, "space");

@@ -54,17 +54,37 @@ namespace UnityEngine.InputSystem
         private bool IsComposite => _up != null;
 
         /// <summary>
-        /// Binds a 2D vector to four controls (up = +y, down = -y, left = -x, right = +x), normalized
-        /// when two directions are held.
+        /// Binds a 2D vector composite: its parts Up (+y), Down (-y), Left (-x) and Right (+x) are
+        /// given by With; the value is normalized when two directions are held.
         /// </summary>
-        public InputAction AddVector2Composite(string up, string down, string left, string right)
+        public CompositeSyntax AddCompositeBinding(string composite) => new CompositeSyntax(this);
+
+        public readonly struct CompositeSyntax
         {
-            _up = up;
-            _down = down;
-            _left = left;
-            _right = right;
-            _bindings.AddRange(new[] { up, down, left, right });
-            return this;
+            private readonly InputAction _action;
+
+            public CompositeSyntax(InputAction action)
+            {
+                _action = action;
+            }
+
+            public CompositeSyntax With(string name, string binding)
+            {
+                _action.BindPart(name, binding);
+                return this;
+            }
+        }
+
+        private void BindPart(string part, string binding)
+        {
+            switch (part)
+            {
+                case "Up": _up = binding; break;
+                case "Down": _down = binding; break;
+                case "Left": _left = binding; break;
+                case "Right": _right = binding; break;
+            }
+            _bindings.Add(binding);
         }
 
         public void Enable()

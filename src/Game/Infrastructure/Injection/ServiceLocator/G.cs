@@ -44,9 +44,9 @@ namespace Game.Infrastructure.Injection.ServiceLocator
         /// </summary>
         public static void Unregister(Type type, IService service)
         {
-            bool wasAdded = Instance._services.ContainsValue(service);
+            bool isRegistered = Instance._services.ContainsValue(service);
             
-            if (wasAdded == false)
+            if (isRegistered == false)
                 return;
             
             bool containsKey = Instance._services.ContainsKey(type);
@@ -66,9 +66,9 @@ namespace Game.Infrastructure.Injection.ServiceLocator
         [HideInCallstack]
         public static T Get<T>() where T : IService
         {
-            bool value = Instance._services.TryGetValue(typeof(T), out IService service);
+            bool found = Instance._services.TryGetValue(typeof(T), out IService service);
             
-            if (value) 
+            if (found) 
                 return (T)service;
 
             // An unregistered service throws instead of returning null.
