@@ -43,7 +43,7 @@ namespace Game.Infrastructure.Core.Lobby
                 return;
             }
             
-            CmdStartGame();
+            LoadGameScene();
         }
          
         private LobbyPlayerData CreatePlayerData()
@@ -56,7 +56,7 @@ namespace Game.Infrastructure.Core.Lobby
             };
         }
         
-        private void CmdStartGame()
+        private void LoadGameScene()
         {
             _networkManager.ServerLoadScene("Game");
         }

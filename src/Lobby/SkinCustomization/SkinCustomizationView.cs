@@ -72,14 +72,14 @@ namespace Game.Infrastructure.Core.Lobby.SkinCustomization
         {
             _skinData.BodyColorMain = index;
             
-            foreach (Renderer fishHeadRenderer in _bodyMainRenderers)
+            foreach (Renderer bodyRenderer in _bodyMainRenderers)
             {
                 var mat = new MaterialPropertyBlock();
                 
-                fishHeadRenderer.GetPropertyBlock(mat);
+                bodyRenderer.GetPropertyBlock(mat);
                 mat.SetVector(MainTextSt, new Vector4(1, 1, 0.25f * _skinData.BodyColorMain % 1, 0.25f + 0.25f * Mathf.FloorToInt(_skinData.BodyColorMain * 0.25f)));
                 
-                fishHeadRenderer.SetPropertyBlock(mat);
+                bodyRenderer.SetPropertyBlock(mat);
             }
         }
 

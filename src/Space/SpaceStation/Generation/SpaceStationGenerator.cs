@@ -159,24 +159,24 @@ namespace Game.Infrastructure.Core.Space.SpaceStation.Generation
             {
                 var newRooms = await UnityEngine.Object.InstantiateAsync(prefab, Vector3.zero, Quaternion.identity);
                 
-                SpaceStationRoom frontier = newRooms[0];
+                SpaceStationRoom newRoom = newRooms[0];
                 
                 var gameManager = NetworkManager.singleton as GameNetworkManager;
-                gameManager.MoveObjectToScene(frontier.netIdentity, currentScene.name);
+                gameManager.MoveObjectToScene(newRoom.netIdentity, currentScene.name);
                 
                 // Transforms must be pushed to physics before Overlaps, or the query would test
                 // stale collider positions.
                 Physics.SyncTransforms();
                 
-                List<SpaceStationRoomAnchor> shuffledAnchors = new List<SpaceStationRoomAnchor>(frontier.Anchors);
+                List<SpaceStationRoomAnchor> shuffledAnchors = new List<SpaceStationRoomAnchor>(newRoom.Anchors);
                 ShuffleList(shuffledAnchors, random);
 
                 foreach (SpaceStationRoomAnchor roomAnchor in shuffledAnchors)
                 {
-                    AlignRoomToAnchor(frontier, roomAnchor, targetAnchor);
+                    AlignRoomToAnchor(newRoom, roomAnchor, targetAnchor);
                     Physics.SyncTransforms();
 
-                    if (!frontier.Overlaps(_dungeonCollisionLayer))
+                    if (!newRoom.Overlaps(_dungeonCollisionLayer))
                     {
                         roomAnchor.SetConnected(true);
                         targetAnchor.SetConnected(true);
@@ -184,21 +184,21 @@ namespace Game.Infrastructure.Core.Space.SpaceStation.Generation
                         // is skipped by RegisterOpenAnchors because its flag is already set.
                         _openAnchors.Remove(targetAnchor);
                         
-                        NetworkServer.Spawn(frontier.gameObject);
-                        _spawnedRooms.Add(frontier);
-                        _itemsAnchors.AddRange(frontier.ItemAnchors);
+                        NetworkServer.Spawn(newRoom.gameObject);
+                        _spawnedRooms.Add(newRoom);
+                        _itemsAnchors.AddRange(newRoom.ItemAnchors);
                         
-                        RegisterOpenAnchors(frontier);
+                        RegisterOpenAnchors(newRoom);
                         // A true result means a hallway was placed, not just that placement
                         // succeeded. The caller uses it to extend the room budget.
-                        return frontier.IsHallway;
+                        return newRoom.IsHallway;
                     }
                 }
                 
                 // The object is deactivated first so its colliders drop out of the next prefab's
                 // overlap test right away, instead of at the end-of-frame Destroy.
-                frontier.gameObject.SetActive(false); 
-                UnityEngine.Object.Destroy(frontier.gameObject);
+                newRoom.gameObject.SetActive(false); 
+                UnityEngine.Object.Destroy(newRoom.gameObject);
             }
             return false;
         }
