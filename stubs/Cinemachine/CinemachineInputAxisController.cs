@@ -6,20 +6,20 @@ using UnityEngine.InputSystem;
 
 namespace Unity.Cinemachine
 {
+    [Serializable]
+    public struct DefaultInputAxisDriver
+    {
+        public float AccelTime;
+        public float DecelTime;
+    }
+
     public class CinemachineInputAxisController : MonoBehaviour
     {
         [Serializable]
-        public struct AxisReader
+        public struct Reader
         {
             /// <summary>Axis change per unit of mouse motion.</summary>
             public float Gain;
-        }
-
-        [Serializable]
-        public struct AxisDriver
-        {
-            public float AccelTime;
-            public float DecelTime;
         }
 
         [Serializable]
@@ -28,8 +28,8 @@ namespace Unity.Cinemachine
             /// <summary>The name of the axis it drives.</summary>
             public string Name;
             public bool Enabled = true;
-            public AxisReader Input;
-            public AxisDriver Driver;
+            public Reader Input;
+            public DefaultInputAxisDriver Driver;
         }
 
         [SerializeField] private List<Controller> _controllers = new List<Controller>();
@@ -56,8 +56,8 @@ namespace Unity.Cinemachine
                         _controllers.Add(new Controller
                         {
                             Name = name,
-                            Input = new AxisReader { Gain = vertical ? -1f : 1f },
-                            Driver = new AxisDriver { AccelTime = 0.2f, DecelTime = 0.2f }
+                            Input = new Reader { Gain = vertical ? -1f : 1f },
+                            Driver = new DefaultInputAxisDriver { AccelTime = 0.2f, DecelTime = 0.2f }
                         });
                     }
                 }

@@ -55,7 +55,7 @@ namespace DG.Tweening
         }
     }
 
-    public static class ShortcutExtensions
+    public static class DOTweenModuleUI
     {
         /// <summary>Fades the group's alpha from its value when the tween starts to endValue.</summary>
         public static Tweener DOFade(this CanvasGroup target, float endValue, float duration)

@@ -14,5 +14,7 @@ namespace Steamworks
     public enum EChatRoomEnterResponse
     {
         k_EChatRoomEnterResponseSuccess = 1,
+        k_EChatRoomEnterResponseDoesntExist = 2,
+        k_EChatRoomEnterResponseFull = 4,
     }
 }

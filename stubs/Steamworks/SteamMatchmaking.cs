@@ -12,9 +12,6 @@ namespace Steamworks
     public static class SteamMatchmaking
     {
         private const ulong LobbyIdBase = 0x0186000000000000;
-        private const uint EnterSuccess = 1;
-        private const uint EnterDoesntExist = 2;
-        private const uint EnterFull = 4;
         private const string HostAddressKey = "HostAddress";
 
         private static readonly Dictionary<CSteamID, Lobby> _lobbies = new();
@@ -29,7 +26,7 @@ namespace Steamworks
             var lobby = NewLobby(SteamUser.GetSteamID(), eLobbyType, cMaxMembers);
             Console.WriteLine($"[Steam] lobby {lobby.Id} created: {eLobbyType}, {cMaxMembers} members at most");
             SteamAPI.Post(new LobbyCreated_t { m_eResult = EResult.k_EResultOK, m_ulSteamIDLobby = lobby.Id.m_SteamID });
-            SteamAPI.Post(new LobbyEnter_t { m_ulSteamIDLobby = lobby.Id.m_SteamID, m_EChatRoomEnterResponse = EnterSuccess });
+            SteamAPI.Post(new LobbyEnter_t { m_ulSteamIDLobby = lobby.Id.m_SteamID, m_EChatRoomEnterResponse = (uint)EChatRoomEnterResponse.k_EChatRoomEnterResponseSuccess });
         }
 
         /// <summary>Adds the local user to the lobby (unless missing or full) and posts LobbyEnter_t.</summary>
@@ -39,20 +36,20 @@ namespace Steamworks
             uint response;
             if (!_lobbies.TryGetValue(steamIDLobby, out var lobby))
             {
-                response = EnterDoesntExist;
+                response = (uint)EChatRoomEnterResponse.k_EChatRoomEnterResponseDoesntExist;
             }
             else if (lobby.Members.Contains(localUser))
             {
-                response = EnterSuccess;
+                response = (uint)EChatRoomEnterResponse.k_EChatRoomEnterResponseSuccess;
             }
             else if (lobby.Members.Count >= lobby.MaxMembers)
             {
-                response = EnterFull;
+                response = (uint)EChatRoomEnterResponse.k_EChatRoomEnterResponseFull;
             }
             else
             {
                 lobby.Members.Add(localUser);
-                response = EnterSuccess;
+                response = (uint)EChatRoomEnterResponse.k_EChatRoomEnterResponseSuccess;
             }
 
             Console.WriteLine($"[Steam] join lobby {steamIDLobby}: response {response}");

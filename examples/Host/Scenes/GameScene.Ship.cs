@@ -14,7 +14,7 @@ namespace Host.Scenes
     /// <summary>The ship: its hull, doors, warp, lever, quota screen, shredder and the light.</summary>
     public static partial class GameScene
     {
-        private const int IgnoreRaycastLayer = 2;
+        internal const int IgnoreRaycastLayer = 2;
 
         private static ShopUnlockableItem _shredderUnlock;
 
@@ -41,18 +41,18 @@ namespace Host.Scenes
             Host.Build.Add<NetworkIdentity>(ship);
             var hull = Host.Build.Add<BoxCollider>(ship);
             (hull.isTrigger, hull.center, hull.size) = (true, new Vector3(-1.8f, 1.85f, 0.5f), new Vector3(12f, 4f, 12f));
-            Transform view = ship.transform;
+            Transform shipTransform = ship.transform;
 
-            var doorAudio = Host.Build.Add<AudioSource>("DoorAudio", view, ("_playOnAwake", false));
+            var doorAudio = Host.Build.Add<AudioSource>("DoorAudio", shipTransform, ("_playOnAwake", false));
             var audio = Host.Build.Add<ShipAudio>(ship, ("_doorAudioSource", doorAudio),
                 ("_doorOpenClip", Clip("DoorOpen")), ("_doorCloseClip", Clip("DoorClose")));
 
-            Transform warp = Host.Build.Object("Warp", view).transform;
+            Transform warp = Host.Build.Object("Warp", shipTransform).transform;
             var warpView = Host.Build.Add<SpaceWarpView>(warp.gameObject,
                 ("_warpEffect", Host.Build.Add<VisualEffect>("WarpEffect", warp)),
                 ("_cylinderRenderers", new List<MeshRenderer> { ItemAssets.Box("WarpCylinder", warp, Vector3.one, false).GetComponent<MeshRenderer>() }),
                 ("_rate", 0.5f), ("_effectMultiplier", 2f));
-            GameObject inside = Host.Build.Object("WarpInside", view, false);
+            GameObject inside = Host.Build.Object("WarpInside", shipTransform, false);
             Host.Build.Add<Image>("WarpTunnel", inside.transform);
             Host.Build.Add<ShipSpaceWarpView>(ship, ("_warp", inside));
 
@@ -60,8 +60,8 @@ namespace Host.Scenes
                 ("_itemsDatabase", ItemAssets.Database),
                 ("_warpEffect", warpView),
                 ("_animator", Host.Build.Add<Animator>(ship)),
-                ("_doorsAnimator", Host.Build.Add<Animator>("Doors", view)),
-                ("_specsPoint", Host.Build.Object("SpecsPoint", view).transform),
+                ("_doorsAnimator", Host.Build.Add<Animator>("Doors", shipTransform)),
+                ("_specsPoint", Host.Build.Object("SpecsPoint", shipTransform).transform),
                 ("_flyTime", 5f),
                 ("_audio", audio),
                 ("_deadDelay", 10f));

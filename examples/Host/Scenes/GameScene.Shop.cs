@@ -53,7 +53,7 @@ namespace Host.Scenes
 
         /// <summary>The catalogue: the printer and shredder unlocks, then what the printer makes.</summary>
         private static List<ShopItemConfig> ShopCatalog() => _catalog ??= new List<ShopItemConfig> { Unlock("Printer", 2), ShredderUnlock }
-            .Concat(new[] { (ItemAssets.Battery, 1), (ItemAssets.Kefir, 1), (ItemAssets.Scanner, 2) }.Select(e => WorldItem(e.Item1, e.Item2)))
+            .Concat(new[] { (data: ItemAssets.Battery, cost: 1), (data: ItemAssets.Kefir, cost: 1), (data: ItemAssets.Scanner, cost: 2) }.Select(e => WorldItem(e.data, e.cost)))
             .ToList();
 
         private static ShopItemConfig WorldItem(ItemData data, int cost)

@@ -7,7 +7,6 @@ using Game.Infrastructure.Core.UI.Settings;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using B = Host.Build;
 
 namespace Host.Scenes
 {
@@ -16,12 +15,12 @@ namespace Host.Scenes
     {
         static partial void BuildUi()
         {
-            Transform hud = B.Object("HUD", Canvas).transform;
-            var stamina = B.Add<CanvasGroup>("Stamina", hud);
+            Transform hud = Host.Build.Object("HUD", Canvas).transform;
+            var stamina = Host.Build.Add<CanvasGroup>("Stamina", hud);
             stamina.alpha = 0f;
-            B.Add<PlayerHUD>(hud.gameObject,
-                ("_moneyText", B.Text("MoneyText", hud)),
-                ("_healthText", B.Text("ChargeText", hud)),
+            Host.Build.Add<PlayerHUD>(hud.gameObject,
+                ("_moneyText", Host.Build.Text("MoneyText", hud)),
+                ("_healthText", Host.Build.Text("ChargeText", hud)),
                 ("_losePanel", LoseScreen()),
                 ("_attentionPanel", Notice("Attention", hud, "", out TMP_Text attention)),
                 ("_attentionText", attention),
@@ -30,65 +29,65 @@ namespace Host.Scenes
                 ("_paymentOverduePanel", Notice("PaymentOverdue", hud, "Payment overdue", out _)),
                 ("_orderEndPanel", Notice("OrderEnd", hud, "", out TMP_Text revenue)),
                 ("_orderRevenueText", revenue),
-                ("_staminaFillImage", B.Add<Image>("StaminaFill", stamina.transform)),
+                ("_staminaFillImage", Host.Build.Add<Image>("StaminaFill", stamina.transform)),
                 ("_staminaCanvas", stamina));
 
-            GameObject countMoney = B.Object("CountMoney", Canvas);
-            B.Add<CountMoneyView>(countMoney, ("_countMoneyText", B.Text("CountMoneyText", countMoney.transform)));
+            GameObject countMoney = Host.Build.Object("CountMoney", Canvas);
+            Host.Build.Add<CountMoneyView>(countMoney, ("_countMoneyText", Host.Build.Text("CountMoneyText", countMoney.transform)));
 
-            Transform pause = B.Object("Pause", Canvas).transform;
-            Transform panel = B.Object("PausePanel", pause, false).transform;
+            Transform pause = Host.Build.Object("Pause", Canvas).transform;
+            Transform panel = Host.Build.Object("PausePanel", pause, false).transform;
             SettingsView settings = MainMenuScene.SettingsPanel(pause);
             // SettingsView.Start shows the panel, so it must first start on Show.
             settings.gameObject.SetActive(false);
-            B.Add<PauseView>(pause.gameObject,
+            Host.Build.Add<PauseView>(pause.gameObject,
                 ("_pausePanel", panel.gameObject),
-                ("_continueButton", B.Button("ContinueButton", panel, "Continue")),
-                ("_settingsButton", B.Button("SettingsButton", panel, "Settings")),
-                ("_leaveButton", B.Button("LeaveButton", panel, "Leave")),
+                ("_continueButton", Host.Build.Button("ContinueButton", panel, "Continue")),
+                ("_settingsButton", Host.Build.Button("SettingsButton", panel, "Settings")),
+                ("_leaveButton", Host.Build.Button("LeaveButton", panel, "Leave")),
                 ("_settingsView", settings));
-            GameObject list = B.Object("PlayerList", panel);
-            B.Add<PlayerListView>(list, ("_playerListElementViewPrefab", PlayerRowPrefab()), ("_content", Rect("PlayerListContent", list.transform)));
+            GameObject list = Host.Build.Object("PlayerList", panel);
+            Host.Build.Add<PlayerListView>(list, ("_playerListElementViewPrefab", PlayerRowPrefab()), ("_content", Rect("PlayerListContent", list.transform)));
 
-            GameObject handler = B.Object("MessageHandler", Canvas);
+            GameObject handler = Host.Build.Object("MessageHandler", Canvas);
             RectTransform message = Rect("MessagePanel", handler.transform);
-            B.Add<NetworkMessageHandler>(handler,
+            Host.Build.Add<NetworkMessageHandler>(handler,
                 ("_panel", message),
-                ("_messageText", B.Text("MessageText", message)),
-                ("_applyButton", B.Button("DismissButton", message, "OK")));
+                ("_messageText", Host.Build.Text("MessageText", message)),
+                ("_applyButton", Host.Build.Button("DismissButton", message, "OK")));
         }
 
         private static CanvasGroup Notice(string name, Transform parent, string text, out TMP_Text label)
         {
-            var group = B.Add<CanvasGroup>(B.Object(name, parent, false));
-            label = B.Text(name + "Text", group.transform, text);
+            var group = Host.Build.Add<CanvasGroup>(Host.Build.Object(name, parent, false));
+            label = Host.Build.Text(name + "Text", group.transform, text);
             return group;
         }
 
         /// <summary>Outside the HUD, which hides while everyone is dead and spectating.</summary>
         private static LosePanel LoseScreen()
         {
-            GameObject root = B.Object("Lose", Canvas);
-            Transform panel = B.Object("LosePanel", root.transform, false).transform;
-            B.Text("LoseText", panel, "Quota failed");
-            return B.Add<LosePanel>(root,
+            GameObject root = Host.Build.Object("Lose", Canvas);
+            Transform panel = Host.Build.Object("LosePanel", root.transform, false).transform;
+            Host.Build.Text("LoseText", panel, "Quota failed");
+            return Host.Build.Add<LosePanel>(root,
                 ("_panel", panel.gameObject),
-                ("_mainMenuButton", B.Button("MainMenuButton", panel, "Main menu")),
-                ("_retryButton", B.Button("RetryButton", panel, "Retry")));
+                ("_mainMenuButton", Host.Build.Button("MainMenuButton", panel, "Main menu")),
+                ("_retryButton", Host.Build.Button("RetryButton", panel, "Retry")));
         }
 
         private static PlayerListElementView PlayerRowPrefab() => Engine.BuildAsset(() =>
         {
-            Transform row = B.Object("PlayerListRow").transform;
+            Transform row = Host.Build.Object("PlayerListRow").transform;
             RectTransform volume = Rect("VolumeContainer", row);
             RectTransform kick = Rect("Kick", row);
-            Slider slider = B.Slider("VolumeSlider", volume, 0f, 2f);
+            Slider slider = Host.Build.Slider("VolumeSlider", volume, 0f, 2f);
             slider.value = 2f;
             var avatar = new Texture2D(64, 64);
-            return B.Add<PlayerListElementView>(row.gameObject,
-                ("_avatarImage", B.Add<RawImage>("Avatar", row, ("_texture", avatar))),
-                ("_playerName", B.Text("PlayerListName", row)),
-                ("_kickButton", B.Button("KickButton", kick, "Kick")),
+            return Host.Build.Add<PlayerListElementView>(row.gameObject,
+                ("_avatarImage", Host.Build.Add<RawImage>("Avatar", row, ("_texture", avatar))),
+                ("_playerName", Host.Build.Text("PlayerListName", row)),
+                ("_kickButton", Host.Build.Button("KickButton", kick, "Kick")),
                 ("_defaultAvatar", avatar),
                 ("_outputVolumeSlider", slider),
                 ("_outputVolumeContainer", volume),
@@ -96,6 +95,6 @@ namespace Host.Scenes
         });
 
         private static RectTransform Rect(string name, Transform parent) =>
-            B.Object(name, parent).AddComponent<RectTransform>();
+            Host.Build.Object(name, parent).AddComponent<RectTransform>();
     }
 }

@@ -152,7 +152,7 @@ namespace Host.Scenes
             ItemVisuals visuals = model(data.name + "Model", root.transform, true);
             // The ship's hull trigger finds an item by a collider on the item's own object.
             var hull = Host.Build.Add<BoxCollider>(root);
-            (hull.isTrigger, hull.size, root.layer) = (true, visuals.GetComponent<BoxCollider>().size, 2);
+            (hull.isTrigger, hull.size, root.layer) = (true, visuals.GetComponent<BoxCollider>().size, GameScene.IgnoreRaycastLayer);
             return Host.Build.Add<WorldItem>(root, ("_visuals", visuals),
                 ("_audioSource", Host.Build.Add<AudioSource>(root, ("_playOnAwake", false))), ("ItemData", data), ("_grabbedVfx", grabbed));
         }

@@ -143,8 +143,8 @@ namespace Host.Scenes
             GameObject barrels = Host.Build.Object("BarrelsLayout", t);
             Mesh("Barrels", barrels.transform, new Vector3(3f, 0.5f, -3f), Vector3.one);
             var lootTable = ScriptableObject.CreateInstance<RoomLootTable>();
-            Host.Build.Set(lootTable, "LootEntries", new[] { (ItemAssets.Battery, 30), (ItemAssets.Kefir, 20), (ItemAssets.Gum, 10) }
-                .Select(e => new LootEntry { Item = e.Item1, Weight = e.Item2 }).ToList());
+            Host.Build.Set(lootTable, "LootEntries", new[] { (item: ItemAssets.Battery, weight: 30), (item: ItemAssets.Kefir, weight: 20), (item: ItemAssets.Gum, weight: 10) }
+                .Select(e => new LootEntry { Item = e.item, Weight = e.weight }).ToList());
 
             JunkAnchorData Junk(string name, Vector3 position, float chance) =>
                 new JunkAnchorData { Anchor = Point(name, t, position), SpawnChance = chance };

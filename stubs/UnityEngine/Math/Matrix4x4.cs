@@ -160,12 +160,6 @@ namespace UnityEngine
             inv[15] = a0 * a5 * a10 - a0 * a6 * a9 - a4 * a1 * a10 + a4 * a2 * a9 + a8 * a1 * a6 - a8 * a2 * a5;
         }
 
-        // Full projective transform, divided by w.
-
-        // Affine transform: the bottom row is taken to be 0, 0, 0, 1.
-
-        // Direction transform: no translation.
-
         public static Matrix4x4 operator *(Matrix4x4 lhs, Matrix4x4 rhs)
         {
             var result = new Matrix4x4();

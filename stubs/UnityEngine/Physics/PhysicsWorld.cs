@@ -224,8 +224,8 @@ namespace UnityEngine
             }
 
             List<(Collider collider, Shape shape)> candidates = others
-                .Select(c => (c, shapes[c]))
-                .Where(x => x.Item2.Bounds.Intersects(swept))
+                .Select(c => (collider: c, shape: shapes[c]))
+                .Where(x => x.shape.Bounds.Intersects(swept))
                 .ToList();
 
             if (candidates.Count == 0)

@@ -13,8 +13,8 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Keeps what the game sets; there is no state machine, so triggers stay set until reset and
-    /// a played state stays until another is played on its layer. Parameters are keyed by hash,
+    /// Keeps what the game sets; there is no state machine, so triggers stay set and a played
+    /// state stays until another is played on its layer. Parameters are keyed by hash,
     /// so calls by name and by hash agree.
     /// </summary>
     public class Animator : Behaviour
@@ -25,7 +25,6 @@ namespace UnityEngine
         private readonly Dictionary<int, float> _floats = new Dictionary<int, float>();
         private readonly Dictionary<int, float> _floatVelocities = new Dictionary<int, float>();
         private readonly Dictionary<int, bool> _bools = new Dictionary<int, bool>();
-        private readonly Dictionary<int, int> _integers = new Dictionary<int, int>();
         private readonly HashSet<int> _triggers = new HashSet<int>();
         private readonly Dictionary<int, float> _layerWeights = new Dictionary<int, float>();
         private readonly Dictionary<int, int> _playedStates = new Dictionary<int, int>();
@@ -45,7 +44,6 @@ namespace UnityEngine
                 _floats.Clear();
                 _floatVelocities.Clear();
                 _bools.Clear();
-                _integers.Clear();
                 _triggers.Clear();
                 _layerWeights.Clear();
                 _playedStates.Clear();
